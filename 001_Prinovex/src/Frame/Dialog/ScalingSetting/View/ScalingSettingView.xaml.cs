@@ -1,0 +1,15 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace Prinovex.Frame.Dialog.ScalingSetting.View {
+  ///<summary>
+  /// ScalingSettingView.xaml の相互作用ロジック
+  ///</summary>
+  public partial class ScalingSettingView : UserControl {
+    public ScalingSettingView() {
+      // Builds the two image checkboxes declared in the XAML.
+      InitializeComponent();
+    }
+  }
+}

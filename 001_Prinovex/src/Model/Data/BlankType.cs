@@ -1,0 +1,12 @@
+namespace Prinovex.Model.Data
+{
+    /// <summary>
+    /// Marks which version's page is blank, if either.
+    /// </summary>
+    public enum BlankType
+    {
+        None,
+        Prev,
+        Post
+    }
+}

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Prinovex.Model.Events
+{
+    /// <summary>
+    /// A payloadless event published for application termination.
+    /// </summary>
+    public sealed class AppTerminateEvent : PubSubEvent
+    {
+    }
+}

@@ -1,0 +1,16 @@
+namespace Prinovex.Model.Manager
+{
+    /// <summary>
+    /// Outcomes of license registration; ViewClose means the dialog was closed.
+    /// </summary>
+    public enum RegistStatus
+    {
+        Success,
+        Failed,
+        FailedWithNetworkError,
+        FailedServerError,
+        LicenseOverwrite,
+        VersionError,
+        ViewClose
+    }
+}

@@ -1,0 +1,10 @@
+namespace Prinovex.Model.Provider
+{
+    /// <summary>
+    /// Provides the application version string.
+    /// </summary>
+    public interface ISystemInfoProvider
+    {
+        string AppVersion { get; }
+    }
+}

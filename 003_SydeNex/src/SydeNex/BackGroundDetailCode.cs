@@ -1,0 +1,14 @@
+namespace SydeNex
+{
+    public enum BackGroundDetailCode : ushort
+    {
+        DeleteForderError,
+        DeliteOldLicenseFile,
+        UnCreateDirectory,
+        UnLoadThumbnailImages,
+        UnCreateThumbnailImages,
+        GetVersionFromBinaryError,
+        CopyPrevPathError,
+        BackUpImageError,
+    }
+}

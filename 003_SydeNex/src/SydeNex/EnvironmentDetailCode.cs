@@ -1,0 +1,13 @@
+namespace SydeNex
+{
+    public enum EnvironmentDetailCode : ushort
+    {
+        UnCreateOutPutForder,
+        GetSaveUsePaperError,
+        GetOfflineUseLimitTimeError,
+        GetLocalInfoError,
+        CompatibleModeError,
+        ParseJsonError_Return,
+        ParseJsonError_SavePDF,
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace SydeNex
+{
+    public static class HashGenerator
+    {
+        /// <summary>
+        /// md5でハッシュ生成
+        /// </summary>
+        /// <returns>The run.</returns>
+        /// <param name="str">String.</param>
+        public static string run(string str)
+        {
+            var ts = new TimeSpan(DateTime.Now.Ticks);
+            var timestamp = (long)ts.TotalMilliseconds;
+
+            return mainGenerator(Encoding.UTF8.GetBytes(str + timestamp));
+        }
+
+        /// <summary>
+        /// md5ハッシュ生成器
+        /// </summary>
+        /// <returns>The generator.</returns>
+        /// <param name="srcBytes">Source bytes.</param>
+        private static string mainGenerator(byte[] srcBytes)
+        {
+            MD5 md5 = MD5.Create();
+            byte[] data = md5.ComputeHash(srcBytes);
+
+            StringBuilder sb = new StringBuilder();
+            foreach(byte b in data) {
+                // 16進数で変換
+                sb.Append(b.ToString("x"));
+            }
+            return sb.ToString();
+        }
+    }
+}
