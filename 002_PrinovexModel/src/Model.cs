@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using Prinovex.Model.Logger;
 using SydeNex;
 using System.IO;
 using System.Windows.Media.Imaging;

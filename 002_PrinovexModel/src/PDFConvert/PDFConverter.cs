@@ -269,7 +269,7 @@ namespace Prinovex.Model.PDFConvert
                             images.SetAbsolutePosition(0, 0);
                             // The image is stretched to the full page size whatever its pixel
                             // dimensions.
-                            images.ScaleAbsolute(size);
+                            images.ScaleAbsolute(size.Width, size.Height);
                             images.CompressionLevel = 9;
 
                             document.Add(images);
@@ -457,8 +457,8 @@ namespace Prinovex.Model.PDFConvert
         public MagickImage loadPage(int page)
         {
             var settings = new MagickReadSettings();
-            settings.Density = new PointD(100, 100);
-            settings.FrameIndex = page;
+            settings.Density = new Density(100, 100);
+            settings.FrameIndex = (uint)page;
             settings.Format = MagickFormat.Png;
             try
             {
@@ -470,7 +470,7 @@ namespace Prinovex.Model.PDFConvert
                     collect.Add(c2);
                     collect.Add(c1);
 
-                    var flat = collect.Flatten();
+                    var flat = (MagickImage)collect.Flatten();
                     c1.Dispose(); c2.Dispose();
                     return flat;
                 }               
@@ -492,7 +492,7 @@ namespace Prinovex.Model.PDFConvert
             MagickReadSettings settings = new MagickReadSettings();
             // The very low density keeps rendering cheap, since only the frame count is used.
             // Returns -1 on failure.
-            settings.Density = new PointD(2, 2);
+            settings.Density = new Density(2, 2);
             using (MagickImageCollection collect = new MagickImageCollection())
             {
                 try
@@ -538,7 +538,7 @@ namespace Prinovex.Model.PDFConvert
             {
                 // Resize keeps the aspect ratio, so the written image may be smaller than size
                 // along one side.
-                page_obj.Resize(size.Width, size.Height);
+                page_obj.Resize((uint)size.Width, (uint)size.Height);
                 page_obj.Format = MagickFormat.Png;
 
                 page_obj.Write(out_fname);

@@ -100,6 +100,15 @@ namespace Prinovex.Model.PDFConvert
         }
 
         /// <summary>
+        /// There is no per-page native object for TIFF: pages are rendered in order, so this
+        /// returns a zero page object.
+        /// </summary>
+        public IntPtr loadPage(int page)
+        {
+            return IntPtr.Zero;
+        }
+
+        /// <summary>
         /// There is no per-page native object to release for TIFF here, so this does nothing.
         /// </summary>
         public void disposePageObj(IntPtr page_obj)

@@ -7,7 +7,7 @@ namespace SydeNex
 {
     public static class JsonEx
     {
-        public static string convertToJson<T>(T obj)
+        public static string convertToJson<T>(this T obj)
         {
             string ret = null;
             try {
@@ -48,7 +48,7 @@ namespace SydeNex
             }
         }
 
-        public static T convertFromJson<T>(Stream input)
+        public static T convertFromJson<T>(this Stream input)
         {
             T obj = default(T);
             try {

@@ -12,6 +12,11 @@ namespace SydeNex
         {
         }
 
+        public static string DirectoryPath
+        {
+            get { return ConfigPath.getParentDir(); }
+        }
+
         public static void write(Exception e)
         {
             var strb = new StringBuilder();

@@ -1,0 +1,6 @@
+namespace SydeNex
+{
+    public enum EngineDetailCode : ushort
+    {
+    }
+}
