@@ -10,7 +10,7 @@ namespace Prinovex.Model
     public static class ROTATE
     {
         /// <summary>
-        /// Equals the number of members in TYPE, which run from 0 to 3.
+        /// Equals the number of rotations in TYPE, which run from 0 to 3.
         /// </summary>
         public static readonly int TYPE_SIZE = 4;
         public enum TYPE
@@ -18,7 +18,10 @@ namespace Prinovex.Model
             CLOCK_WISE_90 = 0,
             CLOCK_WISE_180 = 1,
             CLOCK_WISE_270 = 2,
-            CLOCK_WISE_0
+            CLOCK_WISE_0,
+            ROT_0 = CLOCK_WISE_0,
+            NO_ROTATE = CLOCK_WISE_0,
+            NONE = -1
         }
     }
 

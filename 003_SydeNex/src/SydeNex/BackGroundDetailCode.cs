@@ -10,5 +10,6 @@ namespace SydeNex
         GetVersionFromBinaryError,
         CopyPrevPathError,
         BackUpImageError,
+        ImageImportException,
     }
 }

@@ -9,5 +9,9 @@ namespace SydeNex
         CompatibleModeError,
         ParseJsonError_Return,
         ParseJsonError_SavePDF,
+        ImageSaveException,
+        p_convert_time,
+        p_load_local_info,
+        p_save_local_info,
     }
 }

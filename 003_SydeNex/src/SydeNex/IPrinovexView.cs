@@ -14,6 +14,12 @@ namespace SydeNex
         Main,
         Account,
         System,
+        License = Lisence,
+        MainView = Main,
+        Auth = Account,
+        Login,
+        Regist,
+        Another,
     }
 
     public interface IPrinovexView

@@ -14,5 +14,15 @@ namespace SydeNex
         EmptyParameters,
         ServerProblem,
         IncorrectProxyInformation,
+        InternalServerError,
+        Unknown,
+        UnknownError,
+        p_access_not_right,
+        p_det_err,
+        p_network_err,
+        p_not_access,
+        p_not_parameter,
+        p_request_not_right,
+        p_url_not_right,
     }
 }

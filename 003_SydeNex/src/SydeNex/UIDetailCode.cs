@@ -9,6 +9,7 @@ namespace SydeNex
         ExpansionPostError,
         UnCreateStamp,
         NotExistImages,
-        GetExpansionError
+        GetExpansionError,
+        ImageunimplementedException,
     }
 }

@@ -24,15 +24,15 @@ namespace Prinovex.Model.Thubnail
         /// RotateType and OriginalRotateType raise no change notification, so bindings do not see
         /// updates to them.
         /// </summary>
-        public ImageUtil.ROTATE.TYPE RotateType { 
+        public ROTATE.TYPE RotateType { 
             get; 
             set; 
-        } = ImageUtil.ROTATE.TYPE.NO_ROTATE;
+        } = ROTATE.TYPE.NO_ROTATE;
 
-        public ImageUtil.ROTATE.TYPE OriginalRotateType {
+        public ROTATE.TYPE OriginalRotateType {
             get;
             set;
-        } = ImageUtil.ROTATE.TYPE.NO_ROTATE;
+        } = ROTATE.TYPE.NO_ROTATE;
         public string ImageDir
         {
             get
