@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Prinovex.Model;
@@ -124,6 +125,9 @@ namespace Prinovex.Tests
             Assert.Equal(80, diff.Height);
             Assert.Equal(60, size.Width);
             Assert.Equal(80, size.Height);
+            // The stand-in's handle is {int width, int height, RGBA pixels}; (10, 10) is ink on the before page only.
+            var pixel = Marshal.ReadIntPtr(diff.HBitmap, 8) + (10 * 60 + 10) * 4;
+            Assert.Equal(new byte[] { 255, 0, 0, 255 }, new[] { Marshal.ReadByte(pixel), Marshal.ReadByte(pixel, 1), Marshal.ReadByte(pixel, 2), Marshal.ReadByte(pixel, 3) });
             diff.dispose();
         }
     }
