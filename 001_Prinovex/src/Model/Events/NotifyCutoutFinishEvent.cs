@@ -1,4 +1,3 @@
-using Prinovex.Core.UI;
 using Prism.Events;
 
 namespace Prinovex.Model.Events

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Prinovex.Model.Converter;
-using Prinovex.Frame.EditThumbnail.ImageAreaViewer;
 
 namespace Prinovex.Model.Types
 {

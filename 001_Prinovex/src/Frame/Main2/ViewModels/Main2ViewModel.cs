@@ -1,10 +1,7 @@
 using Core.ViewModel;
-using Prinovex.Engine;
 using Prinovex.Frame.Main.View;
 using Prinovex.Model.Manager;
-using Prinovex.Model.PrintNode;
 using Prinovex.Model.Provider;
-using Prinovex.Model.Util;
 using Prism.Events;
 using Prism.Regions;
 using System.Net.Http;
