@@ -1,6 +1,6 @@
-using System.ComponentModel;
 using System.Reactive.Disposables;
-using System.Runtime.CompilerServices;
+using Prism.Mvvm;
+using Prism.Regions;
 using Reactive.Bindings;
 
 namespace Core.ViewModel
@@ -8,10 +8,8 @@ namespace Core.ViewModel
     /// <summary>
     /// ビューモデルのベースクラス
     /// </summary>
-    public class ViewModelBase : INotifyPropertyChanged
+    public class ViewModelBase : BindableBase, INavigationAware
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
         /// <summary>
         /// 後始末で解放する購読
         /// </summary>
@@ -19,14 +17,22 @@ namespace Core.ViewModel
 
         public ReactiveProperty<string> Title { get; } = new ReactiveProperty<string>();
 
-        public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-
         public void onPropertyChanged(string propertyName)
         {
             RaisePropertyChanged(propertyName);
+        }
+
+        public virtual void OnNavigatedTo(NavigationContext navigationContext)
+        {
+        }
+
+        public virtual bool IsNavigationTarget(NavigationContext navigationContext)
+        {
+            return true;
+        }
+
+        public virtual void OnNavigatedFrom(NavigationContext navigationContext)
+        {
         }
 
         public virtual void cleanUp()
