@@ -119,7 +119,9 @@ namespace Prinovex.Model.Data
             page_info.IsCoverUsed = is_covered;
             page_info.CoverLevel = cover_level;
             page_info.OptionThreshold = option_threshold;
-            page_info.Transform.scaled_size(prev_size);
+            var transform = page_info.Transform;
+            transform.scaled_size(prev_size);
+            page_info.setTransform(transform);
             PageInfoList.Add(page_info);
             return page_info;
         }
@@ -193,7 +195,7 @@ namespace Prinovex.Model.Data
         /// <returns></returns>
         public string getDiffDirFullPath()
         {
-            return Path.Combine(ConfigPath.ConfigDir, DiffDirPath);
+            return Path.Combine(Core.Config.ConfigPath.ConfigDir, DiffDirPath);
         }
 
         /// <summary>
@@ -207,7 +209,7 @@ namespace Prinovex.Model.Data
             {
                 return null;
             }
-            return Path.Combine(ConfigPath.ConfigDir, DiffDirPath, string.Format(format, index));
+            return Path.Combine(Core.Config.ConfigPath.ConfigDir, DiffDirPath, string.Format(format, index));
         }
         
         /// <summary>
@@ -224,7 +226,7 @@ namespace Prinovex.Model.Data
                 {
                     file_path_part = "s";
                 }
-                return Path.Combine(ConfigPath.ConfigDir, DiffDirPath, string.Format("_{0}{1}.png", index, file_path_part));
+                return Path.Combine(Core.Config.ConfigPath.ConfigDir, DiffDirPath, string.Format("_{0}{1}.png", index, file_path_part));
             }
             catch (Exception error)
             {
@@ -258,7 +260,7 @@ namespace Prinovex.Model.Data
                 {
                     file_path_part = "s";
                 }
-                return Path.Combine(ConfigPath.ConfigDir, parent_dir, string.Format("{0}{1}.png", index, file_path_part));
+                return Path.Combine(Core.Config.ConfigPath.ConfigDir, parent_dir, string.Format("{0}{1}.png", index, file_path_part));
             }
             catch (Exception error)
             {
@@ -276,7 +278,7 @@ namespace Prinovex.Model.Data
         {
             try
             {
-                string copy_file_path = Path.Combine(ConfigPath.ConfigDir, DiffDirPath, string.Format("{0}_bk.png", index));
+                string copy_file_path = Path.Combine(Core.Config.ConfigPath.ConfigDir, DiffDirPath, string.Format("{0}_bk.png", index));
                 if (!File.Exists(copy_file_path))
                 {
                     File.Copy(original_path, copy_file_path);
@@ -290,7 +292,7 @@ namespace Prinovex.Model.Data
 
         public string GetBackupDiffImagePath(int index)
         {
-            return Path.Combine(ConfigPath.ConfigDir, DiffDirPath, string.Format("{0}_bk.png", index));
+            return Path.Combine(Core.Config.ConfigPath.ConfigDir, DiffDirPath, string.Format("{0}_bk.png", index));
         }
         #endregion
     }

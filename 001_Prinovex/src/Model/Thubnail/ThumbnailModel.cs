@@ -1,7 +1,6 @@
 using Core;
 using Core.ViewModel;
 using Prinovex.Core;
-using Prinovex.Core.Thumbnail;
 using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
