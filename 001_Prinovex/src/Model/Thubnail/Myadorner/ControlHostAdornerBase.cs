@@ -6,30 +6,40 @@ using System.Windows.Media;
 namespace Prinovex.Model.Thubnail.Myadorner
 {
     /// <summary>
-    /// An adorner that hosts controls in a Grid over the adorned element; it adds itself to the
-    /// element's adorner layer and leaves it on Detach.
+    /// Adorner that hosts controls in a Grid (Host) over the adorned element; it attaches itself to
+    /// the element's adorner layer on creation and leaves it on Detach.
     /// </summary>
-    public abstract class ControlHostAdornerBase : Adorner
+    public class ControlHostAdornerBase : Adorner
     {
-        protected AdornerLayer AdornerLayer { get; }
         protected Grid Host { get; } = new Grid();
 
-        protected ControlHostAdornerBase(UIElement adornedElement)
+        protected AdornerLayer AdornerLayer { get; }
+
+        public ControlHostAdornerBase(UIElement adornedElement)
             : base(adornedElement)
         {
             AdornerLayer = AdornerLayer.GetAdornerLayer(adornedElement);
             AddVisualChild(Host);
-            AdornerLayer.Add(this);
+            AdornerLayer?.Add(this);
         }
 
         public void Detach()
         {
-            AdornerLayer.Remove(this);
+            AdornerLayer?.Remove(this);
         }
 
         protected override int VisualChildrenCount => 1;
 
-        protected override Visual GetVisualChild(int index) => Host;
+        protected override Visual GetVisualChild(int index)
+        {
+            return Host;
+        }
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            Host.Measure(constraint);
+            return base.MeasureOverride(constraint);
+        }
 
         protected override Size ArrangeOverride(Size finalSize)
         {
