@@ -1,5 +1,3 @@
-using Prinovex.Core.UI;
-using Prinovex.Data;
 using Prism.Events;
 
 namespace Prinovex.Model.Events
