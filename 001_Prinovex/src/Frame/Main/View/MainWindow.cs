@@ -12,29 +12,24 @@ using System.Windows.Shapes;
 using System.Threading;
 using System.Threading.Tasks;
 using Prism.Events;
-using Prinovex.Model.Beans;
 using Prinovex.Frame.Main.ViewModel;
-using Prinovex.Frame.Main.View.Edit;
 using Prinovex.Frame.Main.View.Rect;
 using Prinovex.Frame.Main.View.ThreePoints;
 using Prinovex.Frame.Dialog.Confirm.Presenter;
 using Prinovex.Model;
 using Prinovex.Model.Events;
-using Prinovex.Model.Events.PDFDownload;
 using Prinovex.Model.Extensions;
 using Prinovex.Model.Manager;
 using Prinovex.Model.Data;
 using SydeNex;
-using Prinovex.Frame.MessageBox.Exception;
 using System.Diagnostics;
 using static Prinovex.Frame.Main.ViewModel.MainViewModel;
 using MahApps.Metro.Controls;
 using System.Windows.Controls.Primitives;
-using Prinovex.Model.Enums;
 using Prinovex.Frame.Launcher.ViewModel;
 using Prinovex.Frame.Launcher;
-using Prinovex.Frame.Data_Download;
 using Prinovex.Core.Config;
+using ConfigPath = Prinovex.Core.Config.ConfigPath;
 using Path = System.IO.Path;
 
 namespace Prinovex.Frame.Main.View
@@ -1914,7 +1909,7 @@ namespace Prinovex.Frame.Main.View
                 var _source_info = ImageDiffManager.Instance.CreateStoredImage(
                     edit_path,
                     MainImage.ActualWidth,
-                    MainImage.ActualWidth,
+                    MainImage.ActualHeight,
                     layers,
                     positions,
                     fit
@@ -2513,7 +2508,7 @@ namespace Prinovex.Frame.Main.View
             ImageBridge _stored_image = ImageDiffManager.Instance.CreateStoredImage(
                 PrevSubCutPath,
                 MainImage.ActualWidth,
-                MainImage.ActualWidth,
+                MainImage.ActualHeight,
                 _layers,
                 _points,
                 false
