@@ -5,8 +5,6 @@ using System.Windows;
 
 namespace Prinovex.Model.Manager
 {
-    public delegate void CreatedImageEventHandler(object sender, CreatedImageEventArgs e);
-
     public class CreatedImageEventArgs : EventArgs
     {
     }
