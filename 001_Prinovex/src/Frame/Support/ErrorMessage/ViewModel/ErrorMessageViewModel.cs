@@ -1,11 +1,7 @@
 using Core.ViewModel;
 using System.Windows;
 using System.Windows.Input;
-using SydeNex.Commands;
-using PrinovexEngine.Base.Download;
-using SydeNex.Process;
 using Newtonsoft.Json;
-using SydeNex.io;
 
 namespace Prinovex.Frame.Support.ErrorMessage.ViewModel
 {
