@@ -4,8 +4,7 @@ using System.Windows.Input;
 namespace Prinovex.Frame.Dialog.Auth.Support.Acknowledgment
 {
     /// <summary>
-    /// Message has no change notification; it is only set in the presenter constructor before the
-    /// window is shown.
+    /// Message is set in the presenter constructor, after the view's DataContext.
     /// </summary>
     public class AcknowledgmentViewModel : ViewModelBase
     {
@@ -26,7 +25,17 @@ namespace Prinovex.Frame.Dialog.Auth.Support.Acknowledgment
         }
 
 
-        public string Message { get; set; }
+        private string _message = "";
+        public string Message
+        {
+            get { return _message; }
+            set
+            {
+                if (_message == value) return;
+                _message = value;
+                RaisePropertyChanged();
+            }
+        }
 
 
         public ICommand YesCommand { get; set; }
