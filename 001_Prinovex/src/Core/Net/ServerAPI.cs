@@ -34,7 +34,7 @@ namespace Prinovex.Core.Net
             ServicePointManager.MaxServicePointIdleTime = _timeout - 1;
         }
 
-        private static string BaseAddr => SCHEME + "://" + DOMAIN + APP_PATH;
+        private static string BaseAddr => URL.ApiOverride ?? SCHEME + "://" + DOMAIN + APP_PATH;
 
         private static string AppVersion { get; }
 

@@ -1,7 +1,7 @@
 namespace Prinovex.Model.Manager
 {
     /// <summary>
-    /// Outcomes of license registration; ViewClose means the dialog was closed.
+    /// Outcomes of license registration; ViewClose means the dialog was closed, ShowErrorDialog that an error dialog was shown.
     /// </summary>
     public enum RegistStatus
     {
@@ -11,6 +11,7 @@ namespace Prinovex.Model.Manager
         FailedServerError,
         LicenseOverwrite,
         VersionError,
-        ViewClose
+        ViewClose,
+        ShowErrorDialog
     }
 }

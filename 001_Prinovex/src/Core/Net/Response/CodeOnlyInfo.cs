@@ -5,6 +5,7 @@ using Prinovex.Frame.Support.ErrorMessage.Presenter;
 using SydeNex;
 using Newtonsoft.Json;
 using Log = SydeNex.Log;
+using Util = SydeNex;
 
 namespace Prinovex.Core.Net.Response
 {

@@ -4,6 +4,7 @@ using SydeNex;
 using Prinovex.Frame.Splash;
 using Prinovex.Frame.Support.ErrorMessage.Presenter;
 using Log = SydeNex.Log;
+using Util = SydeNex;
 
 namespace Prinovex.Core.Net.Response
 {

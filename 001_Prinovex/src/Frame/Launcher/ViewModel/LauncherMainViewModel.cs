@@ -1,7 +1,5 @@
 using Prinovex.Frame.Dialog.Auth.Presenter;
-using Prinovex.Frame.Dialog.Register.Presenter;
 using Prinovex.Frame.Dialog.SystemInfo.Presenter;
-using Prinovex.Frame.Setting;
 using Prinovex.Model;
 using Prinovex.Model.Events;
 using Prinovex.Model.Manager;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Core.Reactive;
 using Core.ViewModel;
 using Reactive.Bindings;
 using Prism.Regions;

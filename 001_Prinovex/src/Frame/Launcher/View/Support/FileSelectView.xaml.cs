@@ -1,13 +1,11 @@
 using Prinovex.Frame.Main.Presenter;
 using Prinovex.Frame.Main.ViewModel;
-using Prinovex.Model.Source;
-using Prinovex.Model.Util;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Prinovex.Frame.Dialog.Help.Presenter;
 using Prinovex.Frame.Launcher.View.Support.FileSelect.support;
 using Prinovex.Frame.Dialog.Confirm.Presenter;
+using Prinovex.Frame.Launcher.ViewModel.Support;
 
 namespace Prinovex.Frame.Launcher.View.Support
 {
@@ -25,11 +23,13 @@ namespace Prinovex.Frame.Launcher.View.Support
             // The resolutions are added after InitializeComponent, since DpiCombobox exists only
             // after the XAML loads.
             InitializeComponent();
-            // These items are plain strings, so any reader must parse the number out of the "dpi"
-            // text.
-            DpiCombobox.Items.Add("192dpi");
-            DpiCombobox.Items.Add("300dpi");
-            DpiCombobox.Items.Add("400dpi");
+            // The items are numbers for SelectedDpi; the XAML shows them as "192dpi" etc.
+            DpiCombobox.Items.Add(192);
+            DpiCombobox.Items.Add(300);
+            DpiCombobox.Items.Add(400);
+            // パス変更をビューモデルへ知らせる
+            BeforTextBox.OnChangedPath = () => (DataContext as FileSelectViewModel)?.BeforePathChangedCommand.Execute();
+            AfterTextBox.OnChangedPath = () => (DataContext as FileSelectViewModel)?.AfterPathChangedCommand.Execute();
         }
 
     }

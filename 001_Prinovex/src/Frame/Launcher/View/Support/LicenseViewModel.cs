@@ -50,7 +50,8 @@ namespace Prinovex.Frame.Launcher.View.Support
             this.EventAggregator = eventAggregator;
             this.RegionManager = regionManager;
             this.DialogService = dialogService;
-            
+            this.LicenseText.SetValidateAttribute(() => this.LicenseText);
+
             // RegistCommand can run only while LicenseText has no validation errors. The initial
             // true lets it run before the first validation result arrives.
             this.RegistCommand = this.LicenseText.ObserveHasErrors

@@ -289,7 +289,7 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
                             message: (string)Application.Current.FindResource("samefile"),
                             title: (string)Application.Current.FindResource("confirm"),
                             type: ConfirmType.YesNo,
-                            async: true))
+                            topmost: true))
                         {
                             return;
                         }
@@ -435,7 +435,7 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
                 message: (string)Application.Current.FindResource(resultMsg),
                 title: (string)Application.Current.FindResource("confirm"),
                 type: ConfirmType.OKOnly,
-                async: true);
+                topmost: true);
 
             // Null signals failure to the caller after the message is shown.
             return null;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 
 using SydeNex;
 
-namespace Prinovex.Frame.Dialog.Fileselect.View.support {
+namespace Prinovex.Frame.Launcher.View.Support.FileSelect.support {
     /// <summary>
     /// FileSelectPanel.xaml の相互作用ロジック
     /// </summary>

@@ -10,8 +10,7 @@ namespace Prinovex.Frame.Launcher.View.Support.Error.View
     public partial class ErrorView : UserControl
     {
         /// <summary>
-        /// The view binds ErrorTitle, ErrorDetail and OKCommand. The presenter hides okButton for
-        /// some errors.
+        /// The launcher error page ("ErrorView"), bound to the Prism ErrorViewModel.
         /// </summary>
         public ErrorView()
         {

@@ -9,7 +9,7 @@ namespace Prinovex.Frame.Launcher.View.Support.Main.MainView
 	public partial class MainView : UserControl
 	{
 		/// <summary>
-		/// The view is an empty grid and has no content or behaviour of its own.
+		/// The launcher main page ("LauncherMainView"), bound to LauncherMainViewModel.
 		/// </summary>
 		public MainView()
 		{
