@@ -125,8 +125,10 @@ namespace Prinovex.Model
 
 
 
+                // TIFF files (by extension) are read by the TIFF converter, everything else by Ghostscript.
+                var is_tiff = System.IO.Path.GetExtension(pdf_path).ToLower().StartsWith(".tif");
                 IPDFConverter pdf_converter;
-                pdf_converter = new GSPDFConverter(tmp_copy_path);
+                pdf_converter = is_tiff ? (IPDFConverter)new TIFFConverter(tmp_copy_path) : new GSPDFConverter(tmp_copy_path);
 
                 
                 var result = true;
@@ -146,7 +148,7 @@ namespace Prinovex.Model
                     var tmp_page = IntPtr.Zero;
                     // Sizes are read from the source path, not from the working copy. Each page is
                     // indexed by i, so the list must hold an entry for every page up to num_pages.
-                    var page_sizes = getPageSizes(pdf_path);
+                    var page_sizes = is_tiff ? TIFFConverter.getPageSizes(pdf_path) : getPageSizes(pdf_path);
                     // Handlers get every size before any image is produced.
                     OnGetPageSizes?.execute(page_sizes);
 

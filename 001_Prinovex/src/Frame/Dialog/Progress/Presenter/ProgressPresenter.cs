@@ -49,7 +49,7 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
             // The progress maximum is the page count of the diff, which is also the loop bound in
             // createDiffImage.
             ViewModel.ProgressMax.Value = PDFManager.Instance.PDFDiffData.DiffPageCount;
-            ViewModel.WindowProgressText.Value = string.Format("{0} / {1} ページ目を読み込んでいます…", 1, ViewModel.ProgressMax);
+            ViewModel.WindowProgressText.Value = string.Format("{0} / {1} ページ目を読み込んでいます…", 1, ViewModel.ProgressMax.Value);
 
             View.ClosedAction = () =>
             {
@@ -168,7 +168,7 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
                 if (i < prev_pages.Count)
                 {
 
-                    string dir_path = ConfigPath.ConfigDir;
+                    string dir_path = Core.Config.ConfigPath.ConfigDir;
                     string prev_page_path = null;
                     string post_page_path = null;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Linq;
 using Microsoft.Win32;
-using Core.Creator;
 using Core.ViewModel;
 using Prinovex.Model.Data;
 using Prism.Services.Dialogs;

@@ -1,7 +1,7 @@
 namespace Prinovex.Frame.Dialog.Thumbnail.Presenter.CheckBox
 {
-    using Core.Helper;
-    using Core.Presenter;
+    using global::Core.Helper;
+    using global::Core.Presenter;
     using Thumbnail.View.CheckBox;
     using Thumbnail.ViewModel.CheckBox;
 

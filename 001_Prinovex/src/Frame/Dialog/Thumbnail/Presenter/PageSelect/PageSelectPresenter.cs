@@ -47,11 +47,12 @@ namespace Prinovex.Frame.Dialog.Thumbnail.Presenter.PageSelect
             setupEventObject();
 
             // Each change of Page, including the one made by setData, is passed to
-            // UpdatePageSelection, so that handler must be assigned before setData is called.
+            // UpdatePageSelection, so that handler must be assigned before setData is called. The
+            // current value arrives on subscribing, before any handler can be assigned.
             ViewModel.Page
                 .Subscribe(page =>
                 {
-                    UpdatePageSelection(page);
+                    UpdatePageSelection?.Invoke(page);
                 }).AddTo(Disposables);
 
         }
