@@ -1,7 +1,6 @@
 using Core.Presenter;
 using Core.ViewModel;
 using Prinovex.Frame.Main.ViewModel;
-using SydeNex.Utils;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -60,8 +59,8 @@ namespace Prinovex.Model.Selector
         public void move(Point now_pos, bool to_cursor = true)
         {
             var distance = now_pos - pre_pos;
-            var nextX = to_cursor ? (now_pos.X) - margin : pre_left + distance.X;
-            var nextY = to_cursor ? (now_pos.Y) - margin : pre_top + distance.Y;
+            var nextX = to_cursor ? (now_pos.X) - this.margin : pre_left + distance.X;
+            var nextY = to_cursor ? (now_pos.Y) - this.margin : pre_top + distance.Y;
 
             // Offset of the page inside the canvas; this local shadows the margin field, which is
             // why the field is read as this.margin below.

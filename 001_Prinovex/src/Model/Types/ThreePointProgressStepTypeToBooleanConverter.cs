@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Prinovex.Model.Converter;
-using ThreePointProgressNS;
 
 namespace Prinovex.Model.Types
 {

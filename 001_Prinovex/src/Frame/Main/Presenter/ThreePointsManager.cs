@@ -1,5 +1,3 @@
-using Prinovex.Model.Source;
-
 namespace Prinovex.Frame.Main.Presenter
 {
     /// <summary>
@@ -16,7 +14,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 // At the start step PrevPoints are the active windows; at every other step
                 // PostPoints are.
-                if (ThreePointsStep == ThreePointsSteps.start)
+                if (ThreePointsStep == ThreePointsSteps.Prev)
                 {
                     return PrevPoints;
                 }
@@ -33,7 +31,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 // Always the opposite array of EnabledPoints, so one set is shown while the other
                 // is hidden.
-                if (ThreePointsStep != ThreePointsSteps.start)
+                if (ThreePointsStep != ThreePointsSteps.Prev)
                 {
                     return PrevPoints;
                 }

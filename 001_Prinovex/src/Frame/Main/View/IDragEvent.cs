@@ -9,6 +9,6 @@ namespace Prinovex.Frame.Main.View
     {
         void OnDragClear();
 
-        void OnDragSelectedRect(Rect rect);
+        void OnDragSelectedRect(System.Windows.Rect rect);
     }
 }

@@ -8,7 +8,7 @@ namespace Prinovex.Frame.Dialog.ScalingSetting.View {
   ///</summary>
   public partial class ScalingSettingView : UserControl {
     public ScalingSettingView() {
-      // Builds the two image checkboxes declared in the XAML.
+      // Builds the correction choices, the threshold and OK declared in the XAML.
       InitializeComponent();
     }
   }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Prinovex.Frame.Support.Rect.ViewModel;
 using Prinovex.Frame.Support.Rect.View;
-using Core.Model;
 using Prinovex.Frame.Main.Presenter;
 using Prinovex.Frame.Main.ViewModel;
 using System.Windows.Controls;
@@ -12,7 +11,6 @@ using System.Windows.Input;
 using Core.ViewModel;
 using Core.Helper;
 using Prinovex.Model.Selector;
-using Prinovex.Frame.Support.RectTool.ViewModel;
 
 namespace Prinovex.Frame.Support.Rect.Presenter
 {
