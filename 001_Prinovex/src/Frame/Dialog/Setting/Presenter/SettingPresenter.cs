@@ -1,31 +1,23 @@
 using System;
-using Core.Task.Task;
+using Core.Presenter;
 using Core.ViewModel;
 using Prinovex.Core.Command;
 using System.Windows;
-using Module.Task;
 using Core.Helper;
 using Prinovex.Model;
 using Prinovex.Model.Manager;
 using Prinovex.Frame.Dialog.Setting.ViewModel;
 using Prinovex.Frame.Dialog.Setting.View;
+using Prism.Services.Dialogs;
 
 namespace Prinovex.Frame.Dialog.Setting.Presenter
 {
-	public class SettingPresenter : DialogBase<SettingWindow, SettingViewModel>
+	/// <summary>
+	/// The "ColorSettingView" dialog: the dialog service shows SettingWindow with a
+	/// SettingViewModel, and SettingWindow joins them through create(v, vm).
+	/// </summary>
+	public class SettingPresenter : PresenterBase<SettingWindow, SettingViewModel>
 	{
-		#region スタティック
-		public static void showDialog()
-		{
-			SettingPresenter p_ = create();
-			// OK and Cancel both end by destroying the presenter; the argument passed to
-			// ContinueFunc is ignored.
-			p_.FinishFunc = p_.destroy;
-			p_.ContinueFunc = o => { p_.destroy(); };
-			p_.showAndWait();
-		}
-		#endregion
-
 		#region 初期化
 		/// <summary>
 		/// 画面コンストラクタ
@@ -54,7 +46,7 @@ namespace Prinovex.Frame.Dialog.Setting.Presenter
 		#endregion
 
 		#region プロパティ
-		public override DialogType getType() { return DialogType.Setting; }
+		public DialogType getType() { return DialogType.Setting; }
 		#endregion
 
 		#region ファクトリメソッド
@@ -66,9 +58,9 @@ namespace Prinovex.Frame.Dialog.Setting.Presenter
 		/// Presenterの内部情報を記述する場合は、わざわざ型を指定して生成しなくてもいいんじゃないか？という指摘が出てきそう。
 		/// が、UserControlとかあるから汎用的に書いといた方がいいよね。いいかfunctionalにCreateできないそう。
 		/// </param>
-		public static SettingPresenter create()
+		public static SettingPresenter create(SettingWindow v = null, SettingViewModel vm = null)
 		{
-			return CreatePresenterHelper.create<SettingWindow, SettingViewModel, SettingPresenter>();
+			return CreatePresenterHelper.create<SettingWindow, SettingViewModel, SettingPresenter>(vm, v);
 		}
 		#endregion
 
@@ -106,7 +98,7 @@ namespace Prinovex.Frame.Dialog.Setting.Presenter
 					UserInfoManager.Instance.saveLocalInfo();
 
 					// 閉じる
-					ContinueFunc(null);
+					ViewModel.close(ButtonResult.OK);
 				},
 			};
 			#endregion
@@ -117,7 +109,7 @@ namespace Prinovex.Frame.Dialog.Setting.Presenter
 				ExecuteHandler = p =>
 				{					
 					// 閉じる
-					FinishFunc();
+					ViewModel.close(ButtonResult.None);
 				}
 			};
 			#endregion

@@ -1,4 +1,7 @@
+using System;
 using Core.ViewModel;
+using Prism.Services.Dialogs;
+using System.Windows;
 using System.Windows.Media;
 
 namespace Prinovex.Frame.Dialog.Setting.ViewModel
@@ -7,7 +10,7 @@ namespace Prinovex.Frame.Dialog.Setting.ViewModel
 	/// Holds the three theme colours previewed in the settings dialog. Each setter raises
 	/// PropertyChanged only when the colour actually changes.
 	/// </summary>
-	public class SettingViewModel : ViewModelBase
+	public class SettingViewModel : ViewModelBase, IDialogAware
 	{
 		#region クリーンアップ
 		/// <summary>
@@ -75,6 +78,24 @@ namespace Prinovex.Frame.Dialog.Setting.ViewModel
 				onPropertyChanged("BaseColor");
 			}
 		}
+		#endregion
+
+		#region ダイアログ
+		public string Title { get => Application.Current.FindResource("color").ToString(); }
+
+		public event Action<IDialogResult> RequestClose;
+
+		/// <summary>
+		/// Closes the dialog; MainPresenter re-renders the pages only on ButtonResult.OK.
+		/// </summary>
+		public void close(ButtonResult result)
+		{
+			RequestClose?.Invoke(new DialogResult(result, new DialogParameters()));
+		}
+
+		public bool CanCloseDialog() { return true; }
+		public void OnDialogOpened(IDialogParameters parameters) { }
+		public void OnDialogClosed() { }
 		#endregion
 
 		#region フィールド

@@ -146,7 +146,8 @@ namespace Prinovex.Frame.Dialog.Setting.View.Colorpic
 		#region メソッド
 		/// <summary>
 		/// Registers Color{index} with Black as its default. Setting it repaints the ■ glyph of the
-		/// matching button, so index 4 pairs Color4 with ColorButton4.
+		/// matching button, so index 4 pairs Color4 with ColorButton4, and sets SelectedColor when
+		/// that button is the selected one.
 		/// </summary>
 		private static DependencyProperty createColorPorperty(int index)
 		{
@@ -165,6 +166,8 @@ namespace Prinovex.Frame.Dialog.Setting.View.Colorpic
 													Button color_button = picker.FindName(ctrl_name) as Button;
 													if (color_button == null) return;
 													color_button.Foreground = new SolidColorBrush(color);
+													// A palette set after the selection also updates the selected colour.
+													if (picker.SelectedID == index) picker.SelectedColor = color;
 												})));
 		}
 
