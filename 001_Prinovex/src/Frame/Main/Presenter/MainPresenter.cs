@@ -1,6 +1,7 @@
 using Core.Presenter;
 using Prinovex.Core.Command;
 using Prinovex.Core.Config;
+using ConfigPath = Prinovex.Core.Config.ConfigPath;
 using Prinovex.Core.Net;
 using Prinovex.Frame.Dialog;
 using Prinovex.Frame.Dialog.Auth.Presenter;
