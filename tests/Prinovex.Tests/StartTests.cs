@@ -7,6 +7,7 @@ using Prinovex.Core.Config;
 using Prinovex.Core.Net;
 using Prinovex.Core.Net.Request;
 using Prinovex.Frame.Launcher.View.Support;
+using Prinovex.Model.Events;
 using Prinovex.Model;
 using Prinovex.Model.Manager;
 using Prinovex.Model.Provider;
@@ -81,6 +82,23 @@ namespace Prinovex.Tests
             Assert.Equal("412", data.Message);
             Assert.Equal(requests + 1, Start.Server.Requests);
             Assert.False(File.Exists(ConfigPath.getLicenceFilePath()));
+        }
+
+        [Fact]
+        public void TheLimitedAccessPageSwapsProxyForRetryWhichReloadsTheStart()
+        {
+            var events = new EventAggregator();
+            var reloads = 0;
+            events.GetEvent<ReloadSystemEvent>().Subscribe(() => reloads++);
+            var page = new ErrorViewModel(null, events, null);
+
+            // OnNavigatedTo sets this first; the rest of it needs WPF (its "offline" branch).
+            page.ErrorTypeStr.Value = "limitedAccess";
+
+            Assert.False(page.ProxySettingVisible.Value);
+            Assert.True(page.RetryAccessVisible.Value);
+            page.RetryAccessCommand.Execute();
+            Assert.Equal(1, reloads);
         }
     }
 }

@@ -16,12 +16,12 @@ namespace Prinovex.Core.Net
     {
         public static async Task<ResultCode> ping()
         {
-            return (await HttpConnEx.responseJsonObject<CodeOnlyInfo>(URL.Ping)).Item1;
+            return (await HttpConnEx.ResponseJsonObject<CodeOnlyInfo>(URL.Ping)).Item1;
         }
 
         public static async Task<Tuple<ResultCode, LoginInfo>> login()
         {
-            return await HttpConnEx.responseJsonObject<LoginInfo>($"{URL.Login}&hash={UserInfoManager.Instance.Hash}");
+            return await HttpConnEx.ResponseJsonObject<LoginInfo>($"{URL.Login}&hash={UserInfoManager.Instance.Hash}");
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Prinovex.Core.Net
                 format += $"&sub={regist_param.SubCode}";
             }
 
-            return await HttpConnEx.responseJsonObject<RegistInfo>(format);
+            return await HttpConnEx.ResponseJsonObject<RegistInfo>(format);
         }
 
         /// <summary>
@@ -53,24 +53,24 @@ namespace Prinovex.Core.Net
                 format += $"&sub={regist_param.SubCode}";
             }
 
-            return await HttpConnEx.responseJsonObject<RegistInfo>(format);
+            return await HttpConnEx.ResponseJsonObject<RegistInfo>(format);
         }
 
         public static async Task<Tuple<ResultCode, CodeOnlyInfo>> unregist()
         {
-            return await HttpConnEx.responseJsonObject<CodeOnlyInfo>($"{URL.UnRegist}&hash={UserInfoManager.Instance.Hash}");
+            return await HttpConnEx.ResponseJsonObject<CodeOnlyInfo>($"{URL.UnRegist}&hash={UserInfoManager.Instance.Hash}");
         }
 
         public static async Task<Tuple<ResultCode, CountInfo>> countUp(string license_code, string sub_code, int count, string date)
         {
             // Unlike regist, sub is always sent here, even when it is empty.
-            return await HttpConnEx.responseJsonObject<CountInfo>($"{URL.CountUp}&license={license_code}&sub={sub_code}&hash={UserInfoManager.Instance.Hash}&count={count}&date={date}");
+            return await HttpConnEx.ResponseJsonObject<CountInfo>($"{URL.CountUp}&license={license_code}&sub={sub_code}&hash={UserInfoManager.Instance.Hash}&count={count}&date={date}");
         }
 
         public static async Task<Tuple<ResultCode, string>> getVersion()
         {
             //api呼び出し
-            var res = await HttpConnEx.responseJsonObject<VersionInfo>(URL.GetVersion);
+            var res = await HttpConnEx.ResponseJsonObject<VersionInfo>(URL.GetVersion);
             // Fallback used when the call fails or any part of the response is null; the returned
             // code still reports the real outcome.
             string ver = "3.1.1.15";
@@ -85,7 +85,7 @@ namespace Prinovex.Core.Net
 
         public static async Task<Tuple<ResultCode, LicenseInfo>> getLicenseAndSub()
         {
-            return await HttpConnEx.responseJsonObject<LicenseInfo>($"{URL.GetLicenseAndSub}&hash={UserInfoManager.Instance.Hash}");
+            return await HttpConnEx.ResponseJsonObject<LicenseInfo>($"{URL.GetLicenseAndSub}&hash={UserInfoManager.Instance.Hash}");
         }
     }
 }

@@ -40,6 +40,8 @@ namespace Prinovex.Core.Net.Response {
             public int UserCount {
                 get {
                     try {
+                        // ログイン前（空）は -1、記録しない
+                        if(string.IsNullOrEmpty(this.UserCountStr)) return -1;
                         return int.Parse(this.UserCountStr);
                     }
                     catch(Exception e) {
@@ -57,6 +59,8 @@ namespace Prinovex.Core.Net.Response {
             public int MaxCount {
                 get {
                     try {
+                        // ログイン前（空）は -1、記録しない
+                        if(string.IsNullOrEmpty(this.MaxCountStr)) return -1;
                         return int.Parse(this.MaxCountStr);
                     }
                     catch(Exception e) {
