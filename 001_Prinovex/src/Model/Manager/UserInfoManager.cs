@@ -46,7 +46,7 @@ namespace Prinovex.Model.Manager
                     var view_code = ViewCodes.License;
                     SupportCode supportCode;
                     string message;
-                    if (!int.TryParse(data.Message, out int error_code))
+                    if (!int.TryParse(data?.Message, out int error_code))
                     {
                         error_code = 500;
                     }
