@@ -41,6 +41,12 @@ namespace SydeNex
             return new SupportCode(viewCode, ErrorTypes.EnvironmentError, (ushort)envDetailCode);
         }
 
+        public static SupportCode create<V>(V view)
+            where V : IPrinovexView
+        {
+            return new SupportCode(view == null ? ViewCodes.Unknown : view.ViewCode, ErrorTypes.UIError, 0);
+        }
+
         public static SupportCode create<V>(V view, UIDetailCode ui_detail_code)
             where V : IPrinovexView
         {

@@ -4,6 +4,7 @@ using System.Net.WebSockets;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
+using Util = SydeNex;
 
 namespace Prinovex.Frame.Dialog.Auth.ViewModel
 {
@@ -34,7 +35,7 @@ namespace Prinovex.Frame.Dialog.Auth.ViewModel
         {
 			try
 			{
-				Version ver = Assembly.GetExecutingAssembly().GetName().Version;
+				System.Version ver = Assembly.GetExecutingAssembly().GetName().Version;
 				_version_info = string.Format($"Ver. {ver.Major}.{ver.Minor}.{ver.Build}.{ver.Revision}");
 				_license = "© 2019 vendor.example";
 
