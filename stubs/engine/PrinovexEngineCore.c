@@ -90,11 +90,11 @@ void disposeGSPDFConverter(Converter *c)
 
 int initializeGSPDFConverter(Converter *c, const char *pdf_path)
 {
-    char out[64];
+    char out[64], buf[4096];
     finalizeGSPDFConverter(c);
-    c->path = strdup(pdf_path);
+    c->path = strdup(host_path(pdf_path, buf, sizeof buf));
     c->pages = -1;
-    if (!gs_query(pdf_path, "InputFile (r) file runpdfbegin pdfpagecount = quit", out, sizeof out)) return 0;
+    if (!gs_query(c->path, "InputFile (r) file runpdfbegin pdfpagecount = quit", out, sizeof out)) return 0;
     return sscanf(out, "%d", &c->pages) == 1;
 }
 
@@ -138,7 +138,8 @@ int savePage2ImageFromGSPDFConverter(Converter *c, void *page_obj, MSize size, c
     char first[32], last[32], output[4096], res[32], geometry[32];
     snprintf(first, sizeof first, "-dFirstPage=%d", page + 1);
     snprintf(last, sizeof last, "-dLastPage=%d", page + 1);
-    snprintf(output, sizeof output, "-sOutputFile=%s", out_fname);
+    char buf[4096];
+    snprintf(output, sizeof output, "-sOutputFile=%s", host_path(out_fname, buf, sizeof buf));
     char *argv[16] = { "gs", "-q", "-dNOPAUSE", "-dBATCH", "-dSAFER", "-sDEVICE=png16m", first, last, output };
     int argc = 9;
     if (selected_dpi > 0 || size.width <= 0 || size.height <= 0) {
@@ -151,7 +152,7 @@ int savePage2ImageFromGSPDFConverter(Converter *c, void *page_obj, MSize size, c
         argv[argc++] = "-dPDFFitPage";
     }
     argv[argc++] = c->path;
-    return gs_run(argc, argv, NULL, 0) && access(out_fname, F_OK) == 0;
+    return gs_run(argc, argv, NULL, 0) && access(buf, F_OK) == 0;
 }
 
 /* The Ghostscript version, e.g. "10.00.0"; the caller frees the string. */
@@ -186,8 +187,9 @@ void disposeTIFFConverter(Converter *c)
 void initializeTIFFConverter(Converter *c, const char *tiff_path)
 {
     finalizeTIFFConverter(c);
-    c->path = strdup(tiff_path);
-    if (access(tiff_path, F_OK) == 0) c->tif = TIFFOpen(tiff_path, "r");
+    char buf[4096];
+    c->path = strdup(host_path(tiff_path, buf, sizeof buf));
+    if (access(c->path, F_OK) == 0) c->tif = TIFFOpen(c->path, "r");
     c->pages = c->tif ? TIFFNumberOfDirectories(c->tif) : 0;
 }
 
@@ -236,8 +238,10 @@ int savePage2ImageFromTIFFConverter(Converter *c, void *page_obj, MSize size, co
  */
 int saveImages2TIFFFromTIFFConverter(Converter *c, const char *tiff_path, const char *image_path, int image_count)
 {
-    TIFF *out = TIFFOpen(tiff_path, "w");
+    char buf[4096], dir[4096];
+    TIFF *out = TIFFOpen(host_path(tiff_path, buf, sizeof buf), "w");
     if (!out) return 0;
+    image_path = host_path(image_path, dir, sizeof dir);
     int ok = 1;
     for (int i = 0; ok && i < image_count; i++) {
         char path[4096];
