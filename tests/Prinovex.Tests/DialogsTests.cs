@@ -72,6 +72,7 @@ namespace Prinovex.Tests
 
                 var seen = proxy(listener);
                 var (code, body) = await HttpConnEx.ResponseJsonObject<string>("http://licence.invalid/?ptype=check&action=ping");
+                listener.Stop();
                 var head = await seen;
                 Assert.Equal(ResultCode.Success, code);
                 Assert.Equal("ok", body);
