@@ -18,8 +18,6 @@ using Prism.Services.Dialogs;
 using Unity;
 using Unity.ServiceLocation;
 
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-
 namespace Prinovex
 {
     /// <summary>
