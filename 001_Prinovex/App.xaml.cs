@@ -67,7 +67,7 @@ namespace Prinovex
             regionManager.RegisterForNavigation<MainView, LauncherMainViewModel>("LauncherMainView");
             regionManager.RegisterForNavigation<FileSelectView, FileSelectViewModel>("FileSelectView");
             dialogService.RegisterDialog<Frame.Dialog.ScalingSetting.View.ScalingSettingView, Frame.Dialog.ScalingSetting.ViewModel.ScalingSettingViewModel>("ScalingSettingView");
-            dialogService.RegisterDialog<Frame.Dialog.Setting.View.ColorSettingView, Frame.Dialog.Setting.ViewModel.SettingViewModel>("ColorSettingView");
+            dialogService.RegisterDialog<Frame.Dialog.Setting.View.SettingWindow, Frame.Dialog.Setting.ViewModel.SettingViewModel>("ColorSettingView");
             dialogService.RegisterDialog<Frame.Dialog.ProxySetting.View.ProxySettingView, Frame.Dialog.ProxySetting.ViewModel.ProxySettingViewModel>("ProxySettingView");
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
             Container.RegisterSingleton<Frame.Main.ViewModel.MainViewModel>();
