@@ -18,8 +18,6 @@ using Prism.Services.Dialogs;
 using Unity;
 using Unity.ServiceLocation;
 
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-
 namespace Prinovex
 {
     /// <summary>
@@ -44,11 +42,15 @@ namespace Prinovex
             ServiceLocator.SetLocatorProvider(() => locator);
 
             var regionManager = new RegionManager(t => Container.Resolve(t));
+            regionManager.RegisterForNavigation<MainView, LauncherMainViewModel>("LauncherMainView");
             regionManager.RegisterForNavigation<LicenseView, LicenseViewModel>("LicenseView");
             regionManager.RegisterForNavigation<ErrorView, ErrorViewModel>("ErrorView");
             Container.RegisterInstance<IRegionManager>(regionManager);
 
             var dialogService = new DialogService(t => Container.Resolve(t));
+            dialogService.RegisterDialog<Frame.Dialog.ScalingSetting.View.ScalingSettingView, Frame.Dialog.ScalingSetting.ViewModel.ScalingSettingViewModel>("ScalingSettingView");
+            dialogService.RegisterDialog<Frame.Dialog.Setting.View.SettingWindow, Frame.Dialog.Setting.ViewModel.SettingViewModel>("ColorSettingView");
+            dialogService.RegisterDialog<Frame.Dialog.ProxySetting.View.ProxySettingView, Frame.Dialog.ProxySetting.ViewModel.ProxySettingViewModel>("ProxySettingView");
             Container.RegisterInstance<IDialogService>(dialogService);
 
             // エンジンと設定
@@ -63,14 +65,10 @@ namespace Prinovex
             eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => Shutdown());
             eventAggregator.GetEvent<ReloadSystemEvent>().Subscribe(async () => await CheckLicenseAsync());
 
-            // MERGE: the lead enables this block (deletes the #if/#endif lines) once the main window,
-            // the account dialog (for LauncherMainViewModel) and the dialogs below are in the build.
-#if MAIN_WINDOW_AND_DIALOGS
-            regionManager.RegisterForNavigation<MainView, LauncherMainViewModel>("LauncherMainView");
+            // MERGE: the lead enables this block (deletes the #if/#endif lines) once the main window
+            // (and with it FileSelectView, which imports its view model's namespace) is in the build.
+#if MAIN_WINDOW
             regionManager.RegisterForNavigation<FileSelectView, FileSelectViewModel>("FileSelectView");
-            dialogService.RegisterDialog<Frame.Dialog.ScalingSetting.View.ScalingSettingView, Frame.Dialog.ScalingSetting.ViewModel.ScalingSettingViewModel>("ScalingSettingView");
-            dialogService.RegisterDialog<Frame.Dialog.Setting.View.SettingWindow, Frame.Dialog.Setting.ViewModel.SettingViewModel>("ColorSettingView");
-            dialogService.RegisterDialog<Frame.Dialog.ProxySetting.View.ProxySettingView, Frame.Dialog.ProxySetting.ViewModel.ProxySettingViewModel>("ProxySettingView");
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
             Container.RegisterSingleton<Frame.Main.ViewModel.MainViewModel>();
             Container.RegisterSingleton<Frame.Main.Presenter.MainPresenter>();
