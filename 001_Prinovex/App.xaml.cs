@@ -43,6 +43,7 @@ namespace Prinovex
 
             var regionManager = new RegionManager(t => Container.Resolve(t));
             regionManager.RegisterForNavigation<MainView, LauncherMainViewModel>("LauncherMainView");
+            regionManager.RegisterForNavigation<FileSelectView, FileSelectViewModel>("FileSelectView");
             regionManager.RegisterForNavigation<LicenseView, LicenseViewModel>("LicenseView");
             regionManager.RegisterForNavigation<ErrorView, ErrorViewModel>("ErrorView");
             Container.RegisterInstance<IRegionManager>(regionManager);
@@ -65,10 +66,9 @@ namespace Prinovex
             eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => Shutdown());
             eventAggregator.GetEvent<ReloadSystemEvent>().Subscribe(async () => await CheckLicenseAsync());
 
-            // MERGE: the lead enables this block (deletes the #if/#endif lines) once the main window
-            // (and with it FileSelectView, which imports its view model's namespace) is in the build.
+            // MERGE: the lead enables this block (deletes the #if/#endif lines) once MainPresenter is in
+            // the build.
 #if MAIN_WINDOW
-            regionManager.RegisterForNavigation<FileSelectView, FileSelectViewModel>("FileSelectView");
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
             Container.RegisterSingleton<Frame.Main.ViewModel.MainViewModel>();
             Container.RegisterSingleton<Frame.Main.Presenter.MainPresenter>();
