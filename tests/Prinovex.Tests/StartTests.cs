@@ -20,8 +20,17 @@ using Xunit;
 namespace Prinovex.Tests
 {
     /// <summary>
+    /// Run alone: other tests set the shared proxy settings, which every request of ServerAPI applies.
+    /// </summary>
+    [CollectionDefinition("Start", DisableParallelization = true)]
+    public class StartCollection
+    {
+    }
+
+    /// <summary>
     /// The start's licence check and the licence page, against the refusing licence server stand-in.
     /// </summary>
+    [Collection("Start")]
     public class StartTests
     {
         /// <summary>
