@@ -11,17 +11,9 @@ using Xunit;
 
 namespace Prinovex.Tests
 {
-    // Run alone, after the others: drawing the pages would otherwise slow the licence request of
-    // StartTests past ServerAPI's 1.2 s timeout.
-    [CollectionDefinition("Export", DisableParallelization = true)]
-    public class ExportCollection
-    {
-    }
-
     /// <summary>
     /// Export (MainPresenter.saveImage2PDF) and the work file's data entry (savePDFData / openFromPrinovexFile).
     /// </summary>
-    [Collection("Export")]
     public class ExportTests
     {
         static string tempDir()
