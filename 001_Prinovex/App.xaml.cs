@@ -66,15 +66,11 @@ namespace Prinovex
             eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => Shutdown());
             eventAggregator.GetEvent<ReloadSystemEvent>().Subscribe(async () => await CheckLicenseAsync());
 
-            // MERGE: the lead enables this block (deletes the #if/#endif lines) once MainPresenter is in
-            // the build.
-#if MAIN_WINDOW
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
             Container.RegisterSingleton<Frame.Main.ViewModel.MainViewModel>();
             Container.RegisterSingleton<Frame.Main.Presenter.MainPresenter>();
             // メイン画面は一度だけ作り、GoToMainWindowEvent まで隠しておく
             Container.Resolve<Frame.Main.Presenter.MainPresenter>();
-#endif
 
             Launcher = new LauncherWindow();
             Launcher.Closed += (s, args) => Shutdown();
