@@ -21,7 +21,9 @@ namespace Core.Presenter
         {
             View = v;
             ViewModel = vm;
-            View.DataContext = vm;
+            // 派生クラスはコンストラクタや initialize でビューモデルのコマンドを設定するので、
+            // ビューとの結び付けはビューの表示時に行う
+            View.Loaded += (s, e) => View.DataContext = ViewModel;
         }
 
         public TView getView()

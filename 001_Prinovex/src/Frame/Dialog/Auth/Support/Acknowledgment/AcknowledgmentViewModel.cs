@@ -4,7 +4,8 @@ using System.Windows.Input;
 namespace Prinovex.Frame.Dialog.Auth.Support.Acknowledgment
 {
     /// <summary>
-    /// Message is set in the presenter constructor, after the view's DataContext.
+    /// Message has no change notification; it is only set in the presenter constructor before the
+    /// window is shown.
     /// </summary>
     public class AcknowledgmentViewModel : ViewModelBase
     {
@@ -25,17 +26,7 @@ namespace Prinovex.Frame.Dialog.Auth.Support.Acknowledgment
         }
 
 
-        private string _message = "";
-        public string Message
-        {
-            get { return _message; }
-            set
-            {
-                if (_message == value) return;
-                _message = value;
-                RaisePropertyChanged();
-            }
-        }
+        public string Message { get; set; }
 
 
         public ICommand YesCommand { get; set; }
