@@ -260,6 +260,11 @@ namespace Prinovex.Frame.Dialog.Thumbnail.Presenter
             }
             diff_data.DiffPageCount = diff_data.Prev.Pages.Count;
             diff_data.GrayScale = View.CheckGrayscale.IsChecked == true;
+            // 戻ってきたとき・キャンセルのあとは前回の差分フォルダを使うので、前回の画像を消してから作る
+            if (Directory.Exists(diff_data.getDiffDirFullPath()))
+            {
+                Directory.Delete(diff_data.getDiffDirFullPath(), true);
+            }
             Directory.CreateDirectory(diff_data.getDiffDirFullPath());
             PDFManager.Instance.PDFDiffData = diff_data;
 
