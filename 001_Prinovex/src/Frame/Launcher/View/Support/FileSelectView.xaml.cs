@@ -23,7 +23,7 @@ namespace Prinovex.Frame.Launcher.View.Support
             // The resolutions are added after InitializeComponent, since DpiCombobox exists only
             // after the XAML loads.
             InitializeComponent();
-            // The items are numbers for SelectedDpi; the XAML shows them as "192dpi" etc.
+            // SelectedDpi is the index of the chosen item (0: 192dpi, 1: 300dpi, 2: 400dpi); the XAML shows them as "192dpi" etc.
             DpiCombobox.Items.Add(192);
             DpiCombobox.Items.Add(300);
             DpiCombobox.Items.Add(400);
