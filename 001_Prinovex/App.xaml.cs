@@ -69,13 +69,13 @@ namespace Prinovex
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
             Container.RegisterSingleton<Frame.Main.ViewModel.MainViewModel>();
             Container.RegisterSingleton<Frame.Main.Presenter.MainPresenter>();
-            // メイン画面は一度だけ作り、GoToMainWindowEvent まで隠しておく
-            Container.Resolve<Frame.Main.Presenter.MainPresenter>();
 
             Launcher = new LauncherWindow();
             Launcher.Closed += (s, args) => Shutdown();
             Launcher.Show();
             await CheckLicenseAsync();
+            // メイン画面は一度だけ作り、GoToMainWindowEvent まで隠しておく（利用者名と利用数はライセンスの読み込み後に読む）
+            Container.Resolve<Frame.Main.Presenter.MainPresenter>();
         }
 
         protected override void OnExit(ExitEventArgs e)

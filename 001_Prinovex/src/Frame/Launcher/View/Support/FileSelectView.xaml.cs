@@ -23,10 +23,11 @@ namespace Prinovex.Frame.Launcher.View.Support
             // The resolutions are added after InitializeComponent, since DpiCombobox exists only
             // after the XAML loads.
             InitializeComponent();
-            // The items are numbers for SelectedDpi; the XAML shows them as "192dpi" etc.
-            DpiCombobox.Items.Add(192);
-            DpiCombobox.Items.Add(300);
-            DpiCombobox.Items.Add(400);
+            // SelectedDpi is the index of the chosen item (0: 192dpi, 1: 300dpi, 2: 400dpi), as the
+            // stamp size in ProgressPresenter.drawStamp reads it.
+            DpiCombobox.Items.Add("192dpi");
+            DpiCombobox.Items.Add("300dpi");
+            DpiCombobox.Items.Add("400dpi");
             // パス変更をビューモデルへ知らせる
             BeforTextBox.OnChangedPath = () => (DataContext as FileSelectViewModel)?.BeforePathChangedCommand.Execute();
             AfterTextBox.OnChangedPath = () => (DataContext as FileSelectViewModel)?.AfterPathChangedCommand.Execute();
