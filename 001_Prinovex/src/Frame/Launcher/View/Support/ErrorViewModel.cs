@@ -5,6 +5,7 @@ using Reactive.Bindings;
 using Prism.Regions;
 using Prism.Mvvm;
 using Prism.Events;
+using Prinovex.Model;
 using Prinovex.Model.Manager;
 using Prism.Services.Dialogs;
 using Prinovex.Model.Events;
@@ -58,9 +59,9 @@ namespace Prinovex.Frame.Launcher.View.Support
             UseOnlineCommand.Subscribe(async () =>
             {
                 // User info is reloaded before OnlineStatus is read, so the check reflects the new
-                // login attempt.
-                await UserInfoManager.Instance.LoadAsync();
-                if (UserInfoManager.Instance.OnlineStatus)
+                // login attempt; a login the server refuses does not pass.
+                var code = await UserInfoManager.Instance.LoadAsync();
+                if (code.isSuccess() && UserInfoManager.Instance.OnlineStatus)
                     RegionManager.RequestNavigate(ContentRegionName, "/LauncherMainView");
                 else
                 {
