@@ -95,6 +95,8 @@ namespace Prinovex.Frame.Launcher.View.Support
             {
                 //通常通信失敗
                 case RegistStatus.Failed:
+                // registToServer has already shown its error dialog
+                case RegistStatus.ShowErrorDialog:
                     // A plain failure only hides the check image and shows no error message.
                     this.CheckVisible.Value = false;
                     break;
