@@ -1992,7 +1992,8 @@ namespace Prinovex.Frame.Main.View
                             UserInfoManager.Instance.ColorForEngine
                         );
                         img = _result.Item1;
-                        layers = _result.Item2;
+                        // The engine gives null when it finds nothing; the empty array stands for that
+                        layers = _result.Item2 ?? layers;
                     });
 
                     //画像は常に更新　移動しても常にこれの画像に更新
