@@ -808,7 +808,8 @@ namespace Prinovex.Frame.Main.ViewModel
                 if (_loading_ring_visibility == value)
                     return;
                 _loading_ring_visibility = value;
-                // The view binds LoadingRingVisibility, which is derived from this flag.
+                // The view binds this flag (the ring's animation) and LoadingRingVisibility, which is derived from it.
+                RaisePropertyChanged();
                 RaisePropertyChanged("LoadingRingVisibility");
             }
         }
