@@ -556,6 +556,7 @@ namespace Prinovex.Frame.Main.Presenter
                 image_height = ViewModel.ImageSource.Value.Height;
             }
             var magnifying_power = Math.Floor(view_height / image_height * 100);
+            this.ViewModel.MagnifyingPower = (int)magnifying_power;
         }
 
         /// <summary>
@@ -3307,8 +3308,8 @@ namespace Prinovex.Frame.Main.Presenter
                 }
                 else
                 {
-                    // Input that is not numeric leaves the zoom unchanged and marks the power as
-                    // 0, which stops refitting on resize.
+                    // Input that is not numeric leaves the zoom unchanged and shows its current
+                    // power, which stops refitting on resize.
                     this.ViewModel.MagnifyingPower = 0;
                     updateImageMagnifyingPower();
                 }
