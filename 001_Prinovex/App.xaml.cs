@@ -63,7 +63,8 @@ namespace Prinovex
             var eventAggregator = Container.Resolve<IEventAggregator>();
             eventAggregator.GetEvent<GoToLauncherEvent>().Subscribe(ShowLauncher);
             eventAggregator.GetEvent<GoToMainWindowEvent>().Subscribe(() => Launcher.Hide());
-            eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => Shutdown());
+            // 終了の前にメイン画面の後始末（作業フォルダの削除、ライセンス情報の保存）
+            eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => { Container.Resolve<Frame.Main.Presenter.MainPresenter>().CleanUp(); Shutdown(); });
             eventAggregator.GetEvent<ReloadSystemEvent>().Subscribe(async () => await CheckLicenseAsync());
 
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
