@@ -63,19 +63,20 @@ namespace Prinovex
             var eventAggregator = Container.Resolve<IEventAggregator>();
             eventAggregator.GetEvent<GoToLauncherEvent>().Subscribe(ShowLauncher);
             eventAggregator.GetEvent<GoToMainWindowEvent>().Subscribe(() => Launcher.Hide());
-            eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => Shutdown());
+            // 終了の前にメイン画面の後始末（作業フォルダの削除、ライセンス情報の保存）
+            eventAggregator.GetEvent<AppTerminateEvent>().Subscribe(() => { Container.Resolve<Frame.Main.Presenter.MainPresenter>().CleanUp(); Shutdown(); });
             eventAggregator.GetEvent<ReloadSystemEvent>().Subscribe(async () => await CheckLicenseAsync());
 
             Container.RegisterSingleton<Frame.Main.View.MainWindow>();
             Container.RegisterSingleton<Frame.Main.ViewModel.MainViewModel>();
             Container.RegisterSingleton<Frame.Main.Presenter.MainPresenter>();
-            // メイン画面は一度だけ作り、GoToMainWindowEvent まで隠しておく
-            Container.Resolve<Frame.Main.Presenter.MainPresenter>();
 
             Launcher = new LauncherWindow();
             Launcher.Closed += (s, args) => Shutdown();
             Launcher.Show();
             await CheckLicenseAsync();
+            // メイン画面は一度だけ作り、GoToMainWindowEvent まで隠しておく（利用者名と利用数はライセンスの読み込み後に読む）
+            Container.Resolve<Frame.Main.Presenter.MainPresenter>();
         }
 
         protected override void OnExit(ExitEventArgs e)
