@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Linq;
-using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Compression;
 using iTextSharp.text.pdf;
@@ -16,29 +15,15 @@ namespace Prinovex.Tests
     /// </summary>
     public class ExportTests
     {
-        static string tempDir()
-        {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        static void page(string path, int w, int h)
-        {
-            using (var bmp = new Bitmap(w, h))
-            {
-                using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.White); }
-                bmp.Save(path, ImageFormat.Png);
-            }
-        }
-
         [Fact]
         public void ExportWritesEveryPageWithTheLogoAndAOnePageExportReplacesOnlyThatPage()
         {
-            var dir = tempDir();
+            var dir = TestFiles.TempDir();
             var data = new PDFDiffData { DiffDirPath = dir, DiffPageCount = 2 };
             data.addPageInfo(0, new MSize(160, 240), new MSize(160, 240), iTextSharp.text.PageSize.A4, DiffStatus.DiffExists, false, 0, 80.0f);
             data.addPageInfo(1, new MSize(240, 160), new MSize(240, 160), iTextSharp.text.PageSize.A3.Rotate(), DiffStatus.DiffExists, false, 0, 80.0f);
-            page(Path.Combine(dir, "0.png"), 160, 240);
-            page(Path.Combine(dir, "1.png"), 240, 160);
+            TestFiles.Png(Path.Combine(dir, "0.png"), 160, 240, Brushes.White);
+            TestFiles.Png(Path.Combine(dir, "1.png"), 240, 160, Brushes.White);
             var pdf = Path.Combine(dir, "out.pdf");
             var logo = new Bitmap(40, 10);
             using (var g = Graphics.FromImage(logo)) { g.Clear(Color.Black); }
@@ -72,7 +57,7 @@ namespace Prinovex.Tests
         [Fact]
         public void TheWorkFilesDataEntryReadsBackAsTheDiffDataWithItsPages()
         {
-            var dir = tempDir();
+            var dir = TestFiles.TempDir();
             var data = new PDFDiffData { DiffDirPath = "diff", DiffPageCount = 2, LastIndex = 1 };
             data.Prev.DirPath = "prev";
             data.Prev.FileName = "before.pdf";

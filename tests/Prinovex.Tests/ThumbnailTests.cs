@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -17,20 +16,6 @@ namespace Prinovex.Tests
     /// </summary>
     public class ThumbnailTests
     {
-        static string tempDir()
-        {
-            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        }
-
-        static void png(string path, int w, int h)
-        {
-            using (var bmp = new Bitmap(w, h))
-            {
-                using (var g = Graphics.FromImage(bmp)) { g.Clear(System.Drawing.Color.White); g.FillRectangle(Brushes.Black, 0, 0, 5, 5); }
-                bmp.Save(path, ImageFormat.Png);
-            }
-        }
-
         /// <summary>
         /// Read through a stream: the config folder's backslash is mapped only for managed file access.
         /// </summary>
@@ -46,7 +31,7 @@ namespace Prinovex.Tests
         [Fact]
         public void PDFManagerRendersAPDFAndATIFFIntoThePagesOfTheDiffData()
         {
-            var dir = tempDir();
+            var dir = TestFiles.TempDir();
             var pdf = Path.Combine(dir, "before.pdf");
             using (var stream = new FileStream(pdf, FileMode.Create))
             {
@@ -59,8 +44,8 @@ namespace Prinovex.Tests
                 doc.Add(new Paragraph("2"));
                 doc.Close();
             }
-            png(Path.Combine(dir, "0.png"), 60, 80);
-            png(Path.Combine(dir, "1.png"), 60, 80);
+            TestFiles.Png(Path.Combine(dir, "0.png"), 60, 80, Brushes.Black);
+            TestFiles.Png(Path.Combine(dir, "1.png"), 60, 80, Brushes.Black);
             var tiff = Path.Combine(dir, "after.tif");
             Assert.True(new TIFFConverter(tiff).asyncConvertImage2TIFF(tiff, dir, 2).Result);
 
@@ -115,14 +100,14 @@ namespace Prinovex.Tests
         public void PairsHandedOnKeepBlanksAndTheRotationReachesThePageImage()
         {
             // An absolute DirPath keeps the pages in a temp folder (Path.Combine drops the config folder before it).
-            var prev = new PDFData { DirPath = tempDir() };
-            var post = new PDFData { DirPath = tempDir() };
+            var prev = new PDFData { DirPath = TestFiles.TempDir() };
+            var post = new PDFData { DirPath = TestFiles.TempDir() };
             for (var i = 0; i < 3; i++)
             {
-                png(Path.Combine(prev.DirPath, i + ".png"), 40, 60);
-                png(Path.Combine(prev.DirPath, "_" + i + ".png"), 40, 60);
-                png(Path.Combine(post.DirPath, i + ".png"), 40, 60);
-                png(Path.Combine(post.DirPath, "_" + i + ".png"), 40, 60);
+                TestFiles.Png(Path.Combine(prev.DirPath, i + ".png"), 40, 60, Brushes.Black);
+                TestFiles.Png(Path.Combine(prev.DirPath, "_" + i + ".png"), 40, 60, Brushes.Black);
+                TestFiles.Png(Path.Combine(post.DirPath, i + ".png"), 40, 60, Brushes.Black);
+                TestFiles.Png(Path.Combine(post.DirPath, "_" + i + ".png"), 40, 60, Brushes.Black);
             }
             // As PDFPage.set leaves a page: not resized, and NO_ROTATE unless turned (the enum's 0 is a quarter turn).
             PDFPage page(int i, ROTATE.TYPE rotate = ROTATE.TYPE.NO_ROTATE)

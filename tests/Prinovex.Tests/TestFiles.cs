@@ -1,0 +1,30 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+
+namespace Prinovex.Tests
+{
+    /// <summary>
+    /// Input that the tests make for themselves.
+    /// </summary>
+    static class TestFiles
+    {
+        public static string TempDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        }
+
+        /// <summary>
+        /// A white page image with a 10-pixel square of ink at (5, 5).
+        /// </summary>
+        public static string Png(string path, int w, int h, Brush ink)
+        {
+            using (var bmp = new Bitmap(w, h))
+            {
+                using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.White); g.FillRectangle(ink, 5, 5, 10, 10); }
+                bmp.Save(path, ImageFormat.Png);
+            }
+            return path;
+        }
+    }
+}
