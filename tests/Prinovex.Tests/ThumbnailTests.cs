@@ -49,8 +49,10 @@ namespace Prinovex.Tests
             var tiff = Path.Combine(dir, "after.tif");
             Assert.True(new TIFFConverter(tiff).asyncConvertImage2TIFF(tiff, dir, 2).Result);
 
-            // The dialog's callbacks, without the lists: counts, sizes, the page folders.
+            // The engine as the start loads it (the install check asks its version), then the
+            // dialog's callbacks, without the lists: counts, sizes, the page folders.
             PDFConverter.initializeEngine();
+            Assert.True(PDFConverter.checkInstall());
             PDFManager.resetInstance();
             var manager = PDFManager.Instance;
             var diff_data = new PDFDiffData();
