@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Prinovex.Model.PDFConvert;
@@ -120,13 +121,26 @@ namespace Prinovex.Model
                 }
                 
                 var tmp_copy_path = System.IO.Path.Combine(tmp_path, hash + ".pdf");
-                System.IO.File.Copy(pdf_path, tmp_copy_path);
+                // A page image (.png, .jpg, .jpeg) is copied as a one-page 32-bit TIFF and read as one.
+                var is_image = new[] { ".png", ".jpg", ".jpeg" }.Contains(System.IO.Path.GetExtension(pdf_path).ToLower());
+                if (is_image)
+                {
+                    using (var image = new System.Drawing.Bitmap(pdf_path))
+                    using (var copy = new System.Drawing.Bitmap(image))
+                    {
+                        copy.Save(tmp_copy_path, System.Drawing.Imaging.ImageFormat.Tiff);
+                    }
+                }
+                else
+                {
+                    System.IO.File.Copy(pdf_path, tmp_copy_path);
+                }
                 OnGetTmpDirectoryPath = () => { return tmp_path; };
 
 
 
-                // TIFF files (by extension) are read by the TIFF converter, everything else by Ghostscript.
-                var is_tiff = System.IO.Path.GetExtension(pdf_path).ToLower().StartsWith(".tif");
+                // TIFF files (by extension) and page images are read by the TIFF converter, everything else by Ghostscript.
+                var is_tiff = is_image || System.IO.Path.GetExtension(pdf_path).ToLower().StartsWith(".tif");
                 IPDFConverter pdf_converter;
                 pdf_converter = is_tiff ? (IPDFConverter)new TIFFConverter(tmp_copy_path) : new GSPDFConverter(tmp_copy_path);
 
@@ -146,9 +160,10 @@ namespace Prinovex.Model
                 if (num_pages != -1)
                 {
                     var tmp_page = IntPtr.Zero;
-                    // Sizes are read from the source path, not from the working copy. Each page is
-                    // indexed by i, so the list must hold an entry for every page up to num_pages.
-                    var page_sizes = is_tiff ? TIFFConverter.getPageSizes(pdf_path) : getPageSizes(pdf_path);
+                    // Sizes are read from the source path, not from the working copy, but for a page
+                    // image. Each page is indexed by i, so the list must hold an entry for every page
+                    // up to num_pages.
+                    var page_sizes = is_tiff ? TIFFConverter.getPageSizes(is_image ? tmp_copy_path : pdf_path) : getPageSizes(pdf_path);
                     // Handlers get every size before any image is produced.
                     OnGetPageSizes?.execute(page_sizes);
 

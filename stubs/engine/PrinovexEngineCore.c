@@ -2,8 +2,8 @@
  * Stand-in for PrinovexEngineCore.dll, the native converter that 002_PrinovexModel's
  * GSPDFConverter and TIFFConverter P/Invoke. PDF pages are counted, sized and rendered to PNG
  * through Ghostscript's library (libgs); TIFF pages are read and written through libtiff.
- * Each converter keeps a page cursor: every save renders the next page, and the page size is
- * that of the page the next save renders.
+ * Each converter keeps a page cursor: every save renders the next page. A PDF's page size is
+ * that of the page the next save renders; a TIFF's moves on to the next page at each call.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -21,6 +21,7 @@ typedef struct {
     char *path;
     int pages;
     int cursor;
+    int size_cursor;
     TIFF *tif;
 } Converter;
 
@@ -79,7 +80,7 @@ void finalizeGSPDFConverter(Converter *c)
 {
     free(c->path);
     c->path = NULL;
-    c->pages = c->cursor = 0;
+    c->pages = c->cursor = c->size_cursor = 0;
 }
 
 void disposeGSPDFConverter(Converter *c)
@@ -198,12 +199,12 @@ int getNumOfPagesFromTIFFConverter(Converter *c)
     return c->pages;
 }
 
-/* The page at the cursor, in pixels. */
+/* The next page's size, in pixels: one page a call, in order. */
 MSize getPageSizeFromTIFFConverter(Converter *c)
 {
     MSize size = { 0, 0 };
     uint32_t w, h;
-    if (c->cursor < c->pages && TIFFSetDirectory(c->tif, c->cursor)
+    if (c->size_cursor < c->pages && TIFFSetDirectory(c->tif, c->size_cursor++)
         && TIFFGetField(c->tif, TIFFTAG_IMAGEWIDTH, &w) && TIFFGetField(c->tif, TIFFTAG_IMAGELENGTH, &h)) {
         size.width = w;
         size.height = h;

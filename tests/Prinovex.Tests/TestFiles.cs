@@ -15,14 +15,14 @@ namespace Prinovex.Tests
         }
 
         /// <summary>
-        /// A white page image with a 10-pixel square of ink at (5, 5).
+        /// A white page image with a 10-pixel square of ink at (5, 5); a JPEG when the name ends in .jpg.
         /// </summary>
         public static string Png(string path, int w, int h, Brush ink)
         {
             using (var bmp = new Bitmap(w, h))
             {
                 using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.White); g.FillRectangle(ink, 5, 5, 10, 10); }
-                bmp.Save(path, ImageFormat.Png);
+                bmp.Save(path, path.EndsWith(".jpg") ? ImageFormat.Jpeg : ImageFormat.Png);
             }
             return path;
         }

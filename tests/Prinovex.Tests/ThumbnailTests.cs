@@ -28,11 +28,41 @@ namespace Prinovex.Tests
             }
         }
 
+        /// <summary>
+        /// The engine as the start loads it (the install check asks its version), then the routine with the
+        /// dialog's callbacks, without the lists: counts, sizes and page folders, before then after.
+        /// </summary>
+        static (int[] counts, List<SizeEx>[] sizes, string[] dirs) pair(string prev, string post, PDFDiffData diff_data)
+        {
+            PDFConverter.initializeEngine();
+            Assert.True(PDFConverter.checkInstall());
+            PDFManager.resetInstance();
+            var manager = PDFManager.Instance;
+            manager.PDFDiffData = diff_data;
+            var counts = new int[2];
+            var sizes = new List<SizeEx>[2];
+            var dirs = new string[2];
+            manager.OnGetPrevCount = n => counts[0] = n;
+            manager.OnGetPostCount = n => counts[1] = n;
+            manager.OnGetPrevPageSizes = s => sizes[0] = s;
+            manager.OnGetPostPageSizes = s => sizes[1] = s;
+            manager.OnGetPrevTmpDirectoryPath = p => { dirs[0] = p; diff_data.Prev.DirPath = Path.GetFileName(p); };
+            manager.OnGetPostTmpDirectoryPath = p => { dirs[1] = p; diff_data.Post.DirPath = Path.GetFileName(p); };
+            var success = false;
+            manager.OnGetSuccess = r => success = r;
+
+            var finished = manager.startRoutine(prev, post).Wait(120000);
+            manager.Cancel = !finished;
+            Assert.True(finished);
+            Assert.True(success);
+            return (counts, sizes, dirs);
+        }
+
         [Fact]
-        public void PDFManagerRendersAPDFAndATIFFIntoThePagesOfTheDiffData()
+        public void PDFManagerRendersATIFFAndAPDFIntoThePagesOfTheDiffData()
         {
             var dir = TestFiles.TempDir();
-            var pdf = Path.Combine(dir, "before.pdf");
+            var pdf = Path.Combine(dir, "after.pdf");
             using (var stream = new FileStream(pdf, FileMode.Create))
             {
                 var doc = new Document(PageSize.A4);
@@ -45,52 +75,64 @@ namespace Prinovex.Tests
                 doc.Close();
             }
             TestFiles.Png(Path.Combine(dir, "0.png"), 60, 80, Brushes.Black);
-            TestFiles.Png(Path.Combine(dir, "1.png"), 60, 80, Brushes.Black);
-            var tiff = Path.Combine(dir, "after.tif");
+            TestFiles.Png(Path.Combine(dir, "1.png"), 80, 60, Brushes.Black);
+            var tiff = Path.Combine(dir, "before.tif");
             Assert.True(new TIFFConverter(tiff).asyncConvertImage2TIFF(tiff, dir, 2).Result);
 
-            // The engine as the start loads it (the install check asks its version), then the
-            // dialog's callbacks, without the lists: counts, sizes, the page folders.
-            PDFConverter.initializeEngine();
-            Assert.True(PDFConverter.checkInstall());
-            PDFManager.resetInstance();
-            var manager = PDFManager.Instance;
             var diff_data = new PDFDiffData();
-            manager.PDFDiffData = diff_data;
-            int prev_count = 0, post_count = 0;
-            List<SizeEx> prev_sizes = null, post_sizes = null;
-            var prev_dir = "";
-            var post_dir = "";
-            manager.OnGetPrevCount = n => prev_count = n;
-            manager.OnGetPostCount = n => post_count = n;
-            manager.OnGetPrevPageSizes = s => prev_sizes = s;
-            manager.OnGetPostPageSizes = s => post_sizes = s;
-            manager.OnGetPrevTmpDirectoryPath = p => { prev_dir = p; diff_data.Prev.DirPath = Path.GetFileName(p); };
-            manager.OnGetPostTmpDirectoryPath = p => { post_dir = p; diff_data.Post.DirPath = Path.GetFileName(p); };
-            var success = false;
-            manager.OnGetSuccess = r => success = r;
+            var (counts, sizes, dirs) = pair(tiff, pdf, diff_data);
 
-            var routine = manager.startRoutine(pdf, tiff);
-            var finished = routine.Wait(120000);
-            manager.Cancel = !finished;
-            Assert.True(finished);
-            Assert.True(success);
-
-            Assert.Equal(2, prev_count);
-            Assert.Equal(2, post_count);
-            Assert.Equal(new[] { 595, 842 }, new[] { prev_sizes[0].Width, prev_sizes[0].Height });
-            Assert.Equal(new[] { 842, 595 }, new[] { prev_sizes[1].Width, prev_sizes[1].Height });
-            Assert.Equal(new[] { 60, 80 }, new[] { post_sizes[1].Width, post_sizes[1].Height });
+            Assert.Equal(new[] { 2, 2 }, counts);
+            Assert.Equal(new[] { 595, 842 }, new[] { sizes[1][0].Width, sizes[1][0].Height });
+            Assert.Equal(new[] { 842, 595 }, new[] { sizes[1][1].Width, sizes[1][1].Height });
+            // Each TIFF page has its own size.
+            var tiff_sizes = new[] { new System.Drawing.Size(60, 80), new System.Drawing.Size(80, 60) };
             for (var i = 0; i < 2; i++)
             {
-                diff_data.Prev.Pages.Add(new PDFPage { Index = i, PageNo = i + 1, PageSize = prev_sizes[i] });
-                diff_data.Post.Pages.Add(new PDFPage { Index = i, PageNo = i + 1, PageSize = post_sizes[i] });
-                Assert.Equal(new System.Drawing.Size(prev_sizes[i].Width, prev_sizes[i].Height), sizeOf(diff_data.Prev.getPageFullFilePath(i)));
-                Assert.Equal(new System.Drawing.Size(60, 80), sizeOf(diff_data.Post.getPageFullFilePath(i)));
-                Assert.Equal(new System.Drawing.Size(135, 180), sizeOf(Path.Combine(post_dir, "_" + i + ".png")));
+                Assert.Equal(tiff_sizes[i], new System.Drawing.Size(sizes[0][i].Width, sizes[0][i].Height));
+                diff_data.Prev.Pages.Add(new PDFPage { Index = i, PageNo = i + 1, PageSize = sizes[0][i] });
+                diff_data.Post.Pages.Add(new PDFPage { Index = i, PageNo = i + 1, PageSize = sizes[1][i] });
+                Assert.Equal(tiff_sizes[i], sizeOf(diff_data.Prev.getPageFullFilePath(i)));
+                Assert.Equal(new System.Drawing.Size(sizes[1][i].Width, sizes[1][i].Height), sizeOf(diff_data.Post.getPageFullFilePath(i)));
             }
-            Directory.Delete(prev_dir, true);
-            Directory.Delete(post_dir, true);
+            Assert.Equal(new System.Drawing.Size(135, 180), sizeOf(Path.Combine(dirs[0], "_0.png")));
+            Directory.Delete(dirs[0], true);
+            Directory.Delete(dirs[1], true);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// Page images are read as one-page TIFFs: one pixel a point, a landscape A4 snapped to A4 and kept
+        /// landscape.
+        /// </summary>
+        [Fact]
+        public void PDFManagerRendersAPNGAndAJPGAsOneLandscapePageEach()
+        {
+            var dir = TestFiles.TempDir();
+            var png = TestFiles.Png(Path.Combine(dir, "before.png"), 840, 597, Brushes.Black);
+            var jpg = TestFiles.Png(Path.Combine(dir, "after.jpg"), 840, 597, Brushes.Blue);
+
+            var diff_data = new PDFDiffData();
+            var (counts, sizes, dirs) = pair(png, jpg, diff_data);
+
+            Assert.Equal(new[] { 1, 1 }, counts);
+            Assert.Equal(new[] { 842, 595, 842, 595 }, new[] { sizes[0][0].Width, sizes[0][0].Height, sizes[1][0].Width, sizes[1][0].Height });
+            diff_data.Prev.Pages.Add(new PDFPage { Index = 0, PageNo = 1, PageSize = sizes[0][0] });
+            diff_data.Post.Pages.Add(new PDFPage { Index = 0, PageNo = 1, PageSize = sizes[1][0] });
+            var prev = diff_data.Prev.getPageFullFilePath(0);
+            var post = diff_data.Post.getPageFullFilePath(0);
+            foreach (var (page, ink) in new[] { (prev, System.Drawing.Color.Black), (post, System.Drawing.Color.Blue) })
+            {
+                using (var stream = File.OpenRead(page))
+                using (var bmp = new Bitmap(stream))
+                {
+                    Assert.Equal(new System.Drawing.Size(840, 597), bmp.Size);
+                    var pixel = bmp.GetPixel(10, 10);
+                    Assert.True(System.Math.Abs(pixel.R - ink.R) < 40 && System.Math.Abs(pixel.B - ink.B) < 40, pixel.ToString());
+                }
+            }
+            Directory.Delete(dirs[0], true);
+            Directory.Delete(dirs[1], true);
             Directory.Delete(dir, true);
         }
 

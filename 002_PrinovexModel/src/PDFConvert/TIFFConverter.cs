@@ -194,11 +194,11 @@ namespace Prinovex.Model.PDFConvert
                     result.Height = (int)(pdfsize.Width <= pdfsize.Height ? PageSize.A4.Width : PageSize.A4.Height);
                     result.RotateType = ROTATE.TYPE.CLOCK_WISE_0;
                     // A size found by getSize replaces the A4 fallback, with its dimensions
-                    // truncated to int.
+                    // truncated to int and turned back when it matched with its sides swapped.
                     if (size != null)
                     {
-                        result.Width = (int)size.Item1.Width;
-                        result.Height = (int)size.Item1.Height;
+                        result.Width = (int)(size.Item2 ? size.Item1.Height : size.Item1.Width);
+                        result.Height = (int)(size.Item2 ? size.Item1.Width : size.Item1.Height);
                     }
 
                     // One entry is added per page count reported by the native converter.

@@ -304,20 +304,26 @@ namespace Prinovex.Model.Manager
             }
 
 
-            // Converters are created on the first pass; handlers are attached from the next pass,
-            // so events raised before then are missed.
+            // Converters are created on the first pass and started on the next, once the passes
+            // above have attached their handlers, so no event is raised before then.
             if (this._before_converter == null)
             {
                 this._before_converter = new PDFConverter();
+            }
+            else if (this._before_pdf2Image == null)
+            {
                 this._before_pdf2Image = this._before_converter.asyncConvertPDF2Image(this._prev_path, 0, "");
             }
 
             if (this._after_converter == null)
             {
-                // Short pause before starting the second converter, which is created right after
+                this._after_converter = new PDFConverter();
+            }
+            else if (this._after_pdf2Image == null)
+            {
+                // Short pause before starting the second converter, which is started right after
                 // the first.
                 System.Threading.Thread.Sleep(10);
-                this._after_converter = new PDFConverter();
                 this._after_pdf2Image = this._after_converter.asyncConvertPDF2Image(this._post_path, 0, "");
             }
 
