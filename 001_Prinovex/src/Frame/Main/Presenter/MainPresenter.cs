@@ -1571,7 +1571,7 @@ namespace Prinovex.Frame.Main.Presenter
         private async void ChangePage(int index, bool is_save = true)
         {
             // 遷移した時にソースページを表示しない
-            ViewModel.SourceImageSource.Value = null;
+            ViewModel.DisplayImageType.Value = DisplayImageType.Diff;
             PDFDiffData pdf_diff_data = PDFManager.Instance.PDFDiffData;
             string now_zoom_power = this.ViewModel.WindowMagnifyingPower;
             var cutout_image_path = pdf_diff_data.Prev.getCutoutEditFullFilePath(index);
@@ -1628,8 +1628,10 @@ namespace Prinovex.Frame.Main.Presenter
             this.initScaleControl();
 
             this.BlurManagement.Value = CurrentPageInfo.IsBlurUsed;
+            // Read first: the threshold's redraw writes the combo's previous value into the page.
+            var cover_level = CurrentPageInfo.CoverLevel;
             this.ViewModel.DiffOptionThreshold = CurrentPageInfo.OptionThreshold;
-            View.DisplayTool.MisalignmentCorrectionLevelComboBox.SelectedIndex = CurrentPageInfo.CoverLevel;
+            View.DisplayTool.MisalignmentCorrectionLevelComboBox.SelectedIndex = cover_level;
             var auto_scaled = CurrentPageInfo.IsAutoScaled;
             // An auto-scaled page offers Reset, a page with differences offers auto scaling, and a
             // page without differences disables the button even if it was auto scaled.
@@ -2781,22 +2783,13 @@ namespace Prinovex.Frame.Main.Presenter
             this.ViewModel.SavePdfPageCommand.Subscribe(async () => await this.setupSaveFileAsync("pdf " + (string)Application.Current.FindResource("file") + "|*.pdf", NowThumbnailIndex)).AddTo(this.Disposables);
             this.ViewModel.RunPreviousCommand.Subscribe((_) =>
             {
-                // The index is only moved back to 0 when it is negative. Otherwise, moving past
-                // either end is rejected by the NowThumbnailIndex setter.
-                if (NowThumbnailIndex < 0)
-                {
-                    NowThumbnailIndex = 0;
-                    return;
-                }
+                // Previous stops at the first page and Next at the last.
+                if (NowThumbnailIndex <= 0) return;
                 updatePage(NowThumbnailIndex - 1);
             }).AddTo(this.Disposables);
             this.ViewModel.RunNextCommand.Subscribe((_) =>
             {
-                if (NowThumbnailIndex > this._max_page)
-                {
-                    --NowThumbnailIndex;
-                    return;
-                }
+                if (NowThumbnailIndex >= this._max_page - 1) return;
                 updatePage(NowThumbnailIndex + 1);
             }).AddTo(this.Disposables);
             this.ViewModel.RunFitCommand.Subscribe((_) => this.runFitMode()).AddTo(this.Disposables);

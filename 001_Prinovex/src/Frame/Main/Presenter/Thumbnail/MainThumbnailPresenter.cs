@@ -15,7 +15,8 @@ using System.Windows.Input;
 namespace Prinovex.Frame.Main.Presenter.Thumbnail
 {
     /// <summary>
-    /// Drives the thumbnail list: arrow-key selection and drag reordering through adorners.
+    /// Drives the thumbnail list: arrow-key selection. The list takes no drops, so its drag
+    /// handlers never reorder it.
     /// </summary>
     public class MainThumbnailPresenter : PresenterBase<MainThumbnailView, MainThumbnailViewModel>
     {
