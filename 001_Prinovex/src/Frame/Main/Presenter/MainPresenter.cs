@@ -2951,16 +2951,16 @@ namespace Prinovex.Frame.Main.Presenter
                 ViewModel.DisplayImageType.Value = DisplayImageType.Diff;
                 PDFDiffData diff_data = PDFManager.Instance.PDFDiffData;
                 // Set before the dialog opens so that any all-pages loop still running stops. It
-                // is cleared only when the dialog returns OK.
+                // is cleared when the dialog closes.
                 _colorChangeCancelFlag = true;
                 DialogService.Show("ColorSettingView", new DialogParameters(), async (IDialogResult result) =>
                 {
+                    _colorChangeCancelFlag = false;
                     // When runConfirm returns true the user has declined, and the colour change is
                     // not applied to the pages.
                     if (result.Result != ButtonResult.OK) { return; }
-                    this.ViewModel.ColorSetting = true;
-                    _colorChangeCancelFlag = false;
                     if (ConfirmPresenter.runConfirm((string)Application.Current.FindResource("confirm_color_change"), (string)Application.Current.FindResource("confirm"), ConfirmType.YesNo, true)) return;
+                    this.ViewModel.ColorSetting = true;
                     int start = NowThumbnailIndex;
                     // Same wrap-around order as in TransformAsync, so the page the user is looking
                     // at is redrawn first.
@@ -2985,6 +2985,8 @@ namespace Prinovex.Frame.Main.Presenter
                         saveDiffImage(index, false, source);
                     }
                     this.ViewModel.ColorSetting = false;
+                    // The status ChangePage gives the page on screen.
+                    ViewModel.AutoScalingStatusType.Value = !CurrentPageInfo.HasDiff ? AutoScalingStatus.Disable : CurrentPageInfo.IsAutoScaled ? AutoScalingStatus.EnableReset : AutoScalingStatus.Enable;
                 });
             }).AddTo(this.Disposables);
             this.ViewModel.ButtonSizeSwitchedCommand.Subscribe(_ =>

@@ -444,6 +444,7 @@ namespace Prinovex.Frame.Main.View
                         {
                             if (string.IsNullOrEmpty(FocusGridName))
                             {
+                                EventAggregator.GetEvent<NotifyDisplayStateLoadingRingEvent>().Publish((false, ""));
                                 ConfirmPresenter.runConfirm((string)Application.Current.FindResource("select_target_image"), (string)Application.Current.FindResource("confirm"),ConfirmType.OKOnly, true);
                             }
                             else
