@@ -22,9 +22,9 @@ using Application = System.Windows.Application;
 namespace Prinovex.Frame.Launcher.ViewModel.Support
 {
     /// <summary>
-    /// Page view model for picking the source and target of a conversion. Each side has a typed
-    /// text (BeforeText/AfterText) and a dialog-picked path (BeforePath/AfterPath), and a picked
-    /// path takes precedence over typed text when OK is pressed.
+    /// Page view model for picking the source and target of a conversion. Each side's box shows
+    /// its text (BeforeText/AfterText), typed or picked with the file button, and OK compares
+    /// what the boxes show.
     /// </summary>
     public class FileSelectViewModel : ViewModelBase
     {
@@ -155,8 +155,7 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
             BeforePathChangedCommand
                 .Subscribe(() =>
                 {
-                    // Only the typed text is checked here. A path picked by the dialog does not
-                    // change which controls are enabled.
+                    // The box's text is checked here, whether typed or picked with the dialog.
                     string path = this.BeforeText.Value;
                     // Both target controls are enabled again first, so clearing or changing the
                     // source undoes any restriction from an earlier value.
@@ -238,19 +237,19 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
                         RestoreDirectory = true
                     };
 
-                    // A cancelled dialog yields an empty string, which also clears any earlier
-                    // picked path for that side.
-                    string selectedPath = commonDialog.ShowDialog() == DialogResult.OK ? commonDialog.FileName : "";
+                    // A cancelled dialog leaves the box as it is; a pick goes into the box.
+                    if (commonDialog.ShowDialog() != DialogResult.OK) return;
+                    string selectedPath = commonDialog.FileName;
 
                     // 変換後ファイル選択
                     if (id.Equals(this.AfterControlID))
                     {
-                        this.AfterPath.Value = selectedPath;
+                        this.AfterText.Value = selectedPath;
                     }
                     // 元ファイル選択
                     else
                     {
-                        this.BeforePath.Value = selectedPath;
+                        this.BeforeText.Value = selectedPath;
                     }
                 })
                 .AddTo(this.Disposables);
@@ -407,7 +406,7 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
             
             if (StringEx.empty(path))
             {
-                // The typed text is used only when no path has been picked with the dialog.
+                // The text is used when no path is given; the file button fills the text.
                 path = textOrg;
             }
 
