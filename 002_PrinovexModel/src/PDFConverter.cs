@@ -122,7 +122,8 @@ namespace Prinovex.Model
                 
                 var tmp_copy_path = System.IO.Path.Combine(tmp_path, hash + ".pdf");
                 // A page image (.png, .jpg, .jpeg) is copied as a one-page 32-bit TIFF and read as one.
-                var is_image = new[] { ".png", ".jpg", ".jpeg" }.Contains(System.IO.Path.GetExtension(pdf_path).ToLower());
+                var ext = System.IO.Path.GetExtension(pdf_path).ToLower();
+                var is_image = new[] { ".png", ".jpg", ".jpeg" }.Contains(ext);
                 if (is_image)
                 {
                     using (var image = new System.Drawing.Bitmap(pdf_path))
@@ -140,7 +141,7 @@ namespace Prinovex.Model
 
 
                 // TIFF files (by extension) and page images are read by the TIFF converter, everything else by Ghostscript.
-                var is_tiff = is_image || System.IO.Path.GetExtension(pdf_path).ToLower().StartsWith(".tif");
+                var is_tiff = is_image || ext.StartsWith(".tif");
                 IPDFConverter pdf_converter;
                 pdf_converter = is_tiff ? (IPDFConverter)new TIFFConverter(tmp_copy_path) : new GSPDFConverter(tmp_copy_path);
 
@@ -160,10 +161,9 @@ namespace Prinovex.Model
                 if (num_pages != -1)
                 {
                     var tmp_page = IntPtr.Zero;
-                    // Sizes are read from the source path, not from the working copy, but for a page
-                    // image. Each page is indexed by i, so the list must hold an entry for every page
-                    // up to num_pages.
-                    var page_sizes = is_tiff ? TIFFConverter.getPageSizes(is_image ? tmp_copy_path : pdf_path) : getPageSizes(pdf_path);
+                    // A PDF's sizes are read from the source path, a TIFF's from the working copy. Each
+                    // page is indexed by i, so the list must hold an entry for every page up to num_pages.
+                    var page_sizes = is_tiff ? TIFFConverter.getPageSizes(tmp_copy_path) : getPageSizes(pdf_path);
                     // Handlers get every size before any image is produced.
                     OnGetPageSizes?.execute(page_sizes);
 
