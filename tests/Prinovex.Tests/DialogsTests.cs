@@ -60,6 +60,7 @@ namespace Prinovex.Tests
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
 
                 saveAsTheDialog(pm, port, false);
+                Assert.DoesNotContain("secret", File.ReadAllText(path));
                 Assert.True(pm.loadProxyInfo());
                 Assert.Equal(port.ToString(), pm.ProxyPort);
                 Assert.False(pm.AvailableAuthChecked);

@@ -34,9 +34,15 @@ namespace Prinovex.Model
                     Directory.CreateDirectory(dir_path);
                 }
 
+                // 認証情報を保存しない場合はIDとパスワードを書き込まない(メモリ上の値はそのまま使う)
+                var saved = (ProxyInfoManager)MemberwiseClone();
+                if(!saved.SaveAuthInfoChecked) {
+                    saved.ProxyAuthID = "";
+                    saved.ProxyAuthPassword = "";
+                }
                 using(var outputStream = new FileStream(file_path, FileMode.Create, FileAccess.Write)) {
                     using(var writer = new StreamWriter(outputStream)) {
-                        writer.WriteLine(JsonEx.convertToJson<ProxyInfoManager>(this));
+                        writer.WriteLine(JsonEx.convertToJson<ProxyInfoManager>(saved));
                     }
                 }
             } catch(Exception e) {
