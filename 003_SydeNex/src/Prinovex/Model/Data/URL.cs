@@ -19,7 +19,7 @@ namespace Prinovex.Model.Data
 
         static URL()
         {
-            URLBase = @"http://api.service.example?";
+            URLBase = @"https://api.service.example?";
 
             Ping                = URLBase + @"ptype=check&action=ping";
             Login               = URLBase + @"ptype=login&action=auth";
