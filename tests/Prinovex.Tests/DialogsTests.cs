@@ -88,5 +88,18 @@ namespace Prinovex.Tests
                 if (kept != null) File.WriteAllBytes(path, kept); else File.Delete(path);
             }
         }
+
+        // A stream that hands out one byte per Read, as a network stream may.
+        class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] bytes) : base(bytes) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+        }
+
+        [Fact]
+        public void ReadBytesGoesOnAfterAShortRead()
+        {
+            Assert.Equal(new byte[] { 1, 2, 3 }, new TrickleStream(new byte[] { 1, 2, 3 }).readBytes(3));
+        }
     }
 }

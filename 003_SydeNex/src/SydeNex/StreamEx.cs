@@ -10,7 +10,12 @@ namespace SydeNex
         {
             try {
                 var result = new byte[size];
-                if(strm.Read(result, 0, size) != size) {
+                // 一度に全部読めるとは限らないので、size に達するか終端に来るまで読み足す
+                int offset = 0, read_size;
+                while(offset < size && (read_size = strm.Read(result, offset, size - offset)) > 0) {
+                    offset += read_size;
+                }
+                if(offset != size) {
                     throw new Exception();
                 }
                 return result;
