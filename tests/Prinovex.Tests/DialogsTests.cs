@@ -101,5 +101,12 @@ namespace Prinovex.Tests
         {
             Assert.Equal(new byte[] { 1, 2, 3 }, new TrickleStream(new byte[] { 1, 2, 3 }).readBytes(3));
         }
+
+        [Fact]
+        public void ASupportCodeFormatsAsItsHexCodeInAString()
+        {
+            var code = SupportCode.create(ViewCodes.License, NetworkErrorDetailCode.p_network_err);
+            Assert.Equal(code.ToString(), $"{code}");
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace SydeNex
             return new SupportCode(view == null ? ViewCodes.Unknown : view.ViewCode, ErrorTypes.EngineError, (ushort)engine_detail_code);
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return "0x"
                 + ((byte)ViewCode).ToString("X2")
