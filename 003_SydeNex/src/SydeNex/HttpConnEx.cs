@@ -73,7 +73,8 @@ namespace SydeNex
                     online = false;
                 }
             } catch(Exception) {
-                // 上記以外は全て
+                // 上記以外(応答の読み込み中のIOエラー等)は全て呼び出し元でネットワークエラーとする
+                throw;
             } finally {
                 if(req != null) {
                     req.Abort();
