@@ -31,8 +31,8 @@ namespace SydeNex
 
             StringBuilder sb = new StringBuilder();
             foreach(byte b in data) {
-                // 16進数で変換
-                sb.Append(b.ToString("x"));
+                // 16進数2桁で変換
+                sb.Append(b.ToString("x2"));
             }
             return sb.ToString();
         }
