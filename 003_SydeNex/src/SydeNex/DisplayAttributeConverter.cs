@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Data;
 
 namespace SydeNex
@@ -13,7 +14,8 @@ namespace SydeNex
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return Enum.ToObject(targetType, value);
+            // 表示名(Convert の結果)から元の列挙値に戻す
+            return Enum.GetValues(targetType).OfType<Enum>().First(e => Equals(DisplayAttributeBasedObjectDataProvider.GetEnumValues(e), value));
         }
     }
 }
