@@ -839,6 +839,8 @@ namespace Prinovex.Frame.Main.View
             this.EditCanvas.CaptureMouse();
             this.IsDrag = true;
             this.DragInitPos = pos;
+            // A new press starts with no area, so a release without a move is a plain click.
+            this.BoundingRect = new DoubleRect() { Left = pos.X, Top = pos.Y };
             // The receiver is null when DataContext does not implement IDragEvent.
             if (DragEventReceiver != null)
                 DragEventReceiver.OnDragClear();
@@ -1219,14 +1221,14 @@ namespace Prinovex.Frame.Main.View
 
         /// <summary>
         /// Nudges the focused piece by (x, y) px and shows it as being dragged. The snap runs when
-        /// the debounce timer fires. With no focused piece, grid is null, and the exception is
-        /// caught and logged.
+        /// the debounce timer fires. With no focused piece nothing is moved and no snap is set.
         /// </summary>
         public void PressedKeyCursorMoveImage(int x, int y)
         {
             try
             {
                 var grid = EditCanvas.Children.OfType<Grid>().FirstOrDefault(e => e.Name == FocusGridName);
+                if (grid == null) return;
                 //ロード画像中は変えない
                 if (LoadingImage == false)
                 {
@@ -1302,7 +1304,9 @@ namespace Prinovex.Frame.Main.View
                     Canvas.SetLeft(grid, point2.X);
                     Canvas.SetTop(grid, point2.Y);
 
-                    UpdateCutImageInfo_Position(grid.Name, point2);
+                    // The stored position is the image's top-left (the grid corner plus the margin),
+                    // as the drag and the key nudge store it.
+                    UpdateCutImageInfo_Position(grid.Name, new Point(point2.X + Constants.AdjustMargin, point2.Y + Constants.AdjustMargin));
 
                     foreach (var child in grid.Children.OfType<Rectangle>())
                     {
@@ -2034,7 +2038,13 @@ namespace Prinovex.Frame.Main.View
         private async Task CutImage_Layout(Layer[] layers)
         {
             Trace.WriteLine("CutImage_Layout");
-            // With no layers nothing is laid out and the mode is left as it was.
+            // A failed cut (null) is reported. With no layers nothing is laid out and the mode is
+            // left as it was.
+            if (layers == null)
+            {
+                ConfirmPresenter.runConfirm((string)Application.Current.FindResource("fail_cut"), (string)Application.Current.FindResource("confirm"), ConfirmType.OKOnly, true);
+                return;
+            }
             if (layers.Length == 0)
             {
                 return;
@@ -2240,6 +2250,8 @@ namespace Prinovex.Frame.Main.View
                 // where it came from.
                 _info.BasePosition = _info.Position;//発行時間は始めだけ　position + horan
                 CutImageInfoList.Add(_info);
+                // Each layer gets its own number, so names and temp files do not repeat.
+                ImageNumber++;
             }
 
             bool fit_flag = false;
@@ -2250,11 +2262,10 @@ namespace Prinovex.Frame.Main.View
             //複数ある場合が考慮されていない
             var _mats = await CreateBackGroundAsync(fit_flag, false);
             //切り取った画像の位置確定
-            var _last_grid = EditCanvas.Children.OfType<Grid>().FirstOrDefault(el => el.Name == $"CutImage_{ImageNumber}");
-            // The background is built once after all layers are added. Only the grid named with
-            // the current ImageNumber is repositioned from Item3[0], and ImageNumber then advances
-            // for the next cut.
-            ImageNumber++;
+            var _last_grid = EditCanvas.Children.OfType<Grid>().FirstOrDefault(el => el.Name == $"CutImage_{ImageNumber - 1}");
+            // The background is built once after all layers are added. Only the last layer's
+            // grid, the focused one, is repositioned from Item3[0]; ImageNumber has already
+            // advanced past this cut's layers.
             Canvas.SetLeft(_last_grid, _mats.Item3[0].X - Constants.AdjustMargin);
             Canvas.SetTop(_last_grid, _mats.Item3[0].Y - Constants.AdjustMargin);
 
@@ -2451,12 +2462,13 @@ namespace Prinovex.Frame.Main.View
             BitmapSource moved_image = DefaultDiffImageCreater(_path, NowPostPath).source() as BitmapSource;
 
             //動いた背景を画像化
-            if (FocusListItem == "" | move_only_need)
+            if (FocusGridName == "" | move_only_need)
             {
-                // Reached when no list entry is focused or only the moved image is wanted.
-                // prevMoved is copied to prevUnmoved, and the same image is returned twice with
-                // the points from the first build.
-                string _unmoved_file_path = Path.Combine(OutputDirPath, "prevUnmoved_" + NowPageNumber + ".png");
+                // Reached when no piece is focused (the one the second build would stamp) or only
+                // the moved image is wanted.
+                // prevMoved is copied to prevUnmoved (gprevUnmoved when GrayScale is on), and the
+                // same image is returned twice with the points from the first build.
+                string _unmoved_file_path = Path.Combine(OutputDirPath, (PDFManager.Instance.PDFDiffData.GrayScale ? "g" : "") + "prevUnmoved_" + NowPageNumber + ".png");
                 try
                 {
                     File.Copy(_path, _unmoved_file_path, true);
