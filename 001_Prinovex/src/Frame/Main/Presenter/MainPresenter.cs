@@ -252,7 +252,7 @@ namespace Prinovex.Frame.Main.Presenter
                     else
                     {
                         var aspect = ViewModel.ViewboxHeight / ViewModel.ViewboxWidth;
-                        ViewModel.ViewboxHeight = (ViewModel.ViewboxWidth - CreateRectViewModel.ButtonWidth * 2) * aspect;
+                        ViewModel.ViewboxHeight = (ViewModel.ViewboxWidth - CreateRectViewModel.ButtonWidth * 2) * aspect + CreateRectViewModel.ButtonWidth * 2;
                     }
 
                     var in_rects = diff_data.PageInfoList[NowThumbnailIndex].Rects;
@@ -1337,6 +1337,14 @@ namespace Prinovex.Frame.Main.Presenter
 
                 var temp = await this.updateImageAsync(prev_path, post_path, transform, enabled_gray_scale, false, use_sublayer, new_ver_sublayer, match_par);
                 var image = temp.Item1;
+                // The engine failed (an empty image): the page keeps its image and is not marked
+                // auto scaled.
+                if (!image.valid())
+                {
+                    ViewModel.AutoScalingStatusType.Value = AutoScalingStatus.Enable;
+                    this.CurrentPageInfo.IsAutoScaled = false;
+                    return false;
+                }
                 var diff_size = temp.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;

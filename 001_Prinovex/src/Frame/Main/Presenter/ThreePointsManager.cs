@@ -51,7 +51,8 @@ namespace Prinovex.Frame.Main.Presenter
         public static void setVisibility(ThreePointsSteps ThreePointsStep)
         {
             // Only the first slot of the active set is checked, so the windows are skipped until
-            // that slot has been filled.
+            // that slot has been filled. The inactive set may still be empty (Post before its
+            // first visit), and its empty slots are passed over.
             if (EnabledPoints[0] == null)
             {
                 return;
@@ -62,7 +63,7 @@ namespace Prinovex.Frame.Main.Presenter
             }
             foreach (var point in UnabledPoints)
             {
-                point.hide();
+                point?.hide();
             }
         }
     }
