@@ -59,9 +59,9 @@ namespace Prinovex.Frame.Main.Presenter.Thumbnail
             };
             View.ThumbnailPreviewDragOver = (currentPos) =>
             {
-                // DragContentAdorner is created on the drag-starting mouse move, so this assumes a
-                // drag began in this presenter.
-                DragContentAdorner.SetScreenPosition(currentPos);
+                // DragContentAdorner is created on the drag-starting mouse move; a drag from outside
+                // the list, before any drag began here, has none to move.
+                DragContentAdorner?.SetScreenPosition(currentPos);
             };
             View.ThumbnailPreviewDrop = (itemsControl, OriginalSource) =>
             {
@@ -139,7 +139,7 @@ namespace Prinovex.Frame.Main.Presenter.Thumbnail
                          break;
                  }
              };
-            View.ListBox.SelectedItem = 0;
+            View.ListBox.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -173,10 +173,11 @@ namespace Prinovex.Frame.Main.Presenter.Thumbnail
                 return;
             }
             // ScrollIntoView comes before the focus so the container is more likely to be
-            // generated, since ContainerFromItem returns null for virtualized items.
+            // generated, since ContainerFromItem returns null for virtualized items; without a
+            // container the item is selected but not focused.
             View.ListBox.SelectedItem = View.ListBox.Items.GetItemAt(index);
             View.ListBox.ScrollIntoView(View.ListBox.SelectedItem);
-            ((View.ListBox.ItemContainerGenerator.ContainerFromItem(View.ListBox.SelectedItem)) as ListBoxItem).Focus();
+            ((View.ListBox.ItemContainerGenerator.ContainerFromItem(View.ListBox.SelectedItem)) as ListBoxItem)?.Focus();
         }
         public void RestoreSelection()
         {
