@@ -230,7 +230,7 @@ namespace Prinovex.Frame.Main.ViewModel
         /// <summary>吸着ボタン色.</summary>
         public ReactiveProperty<SolidColorBrush> AdsorpButtonColor { get; set; } = new ReactiveProperty<SolidColorBrush>(new SolidColorBrush(Colors.Transparent));
 
-        public string AdsorpButtonImage { get; set; } = "/Resources/EditImage/magnet.png";
+        public ReactiveProperty<string> AdsorpButtonImage { get; } = new ReactiveProperty<string>("/Resources/EditImage/magnet.png");
 
         /// <summary>矩形編集メニュー.</summary>
         public Visibility EditGridVisibility { get; set; } = Visibility.Collapsed;
@@ -1798,7 +1798,7 @@ namespace Prinovex.Frame.Main.ViewModel
             AdsorpCommand.Subscribe(() =>
             {
                 AdsorpButtonColor.Value = new SolidColorBrush(Colors.LightGreen);
-                AdsorpButtonImage = "/Resources/EditImage/magnet-on.png";
+                AdsorpButtonImage.Value = "/Resources/EditImage/magnet-on.png";
 
                 EventAggregator.GetEvent<NotifyModeChange>().Publish(EditType.ModeAdsorption);
 

@@ -145,6 +145,10 @@ namespace Prinovex.Frame.Main.View.Panel
             {
                 VerticalValueUpdateCommand.Execute(VerticalPixel);
             }
+            if (HorizontalValueUpdateCommand != null && HorizontalValueUpdateCommand.CanExecute(null))
+            {
+                HorizontalValueUpdateCommand.Execute(HorizontalPixel);
+            }
         }
 
         /// <summary>

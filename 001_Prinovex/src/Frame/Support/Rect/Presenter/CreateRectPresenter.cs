@@ -92,7 +92,7 @@ namespace Prinovex.Frame.Support.Rect.Presenter
 					IsCreating = false;
 					setCursor(true);
 					setCoodinate();
-					System.Windows.Input.Mouse.SetCursor(Cursors.No);
+					System.Windows.Input.Mouse.SetCursor(Cursors.Arrow);
 				}
 				removeSelect();
 			};
