@@ -66,7 +66,9 @@ namespace Prinovex.Frame.Dialog.Setting.View.Colorpic
 			InitializeComponent();
 
 			// 初期選択：0番
-			SelectedID = 0;
+			// 0 is the default, so assigning it fires no callback: button 0 is disabled and its
+			// colour taken here, as a click would.
+			SelectedID = updateButtonSelected(this.FindName(GetControlName(0)) as Button, null, this);
 		}
 		#endregion
 
