@@ -15,11 +15,11 @@ namespace Prinovex.Frame.Dialog.Thumbnail.View.PageSelect
         }
         public Action<string> ValueChanged { get; set; }
 
-        private void TextBox_KeyDown(object sender, KeyEventArgs e)
+        private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            // Runs on every key press and passes the raw, unparsed text, so empty or non-numeric
-            // input reaches the handler unchanged.
-            ValueChanged(PageText.Text);
+            // Runs on every key release, once the key has reached the text, and passes the raw,
+            // unparsed text, so empty or non-numeric input reaches the handler unchanged.
+            ValueChanged?.Invoke(PageText.Text);
         }
     }
 }
