@@ -57,8 +57,10 @@ namespace Prinovex.Frame.Launcher.Presenter
             base.initialize();
             View.TerminateApp = () =>
             {
+                // The command is taken before cleanUp, which drops the view model.
+                var terminate = ViewModel.TerminateCommandFromLauncher;
                 cleanUp();
-                ViewModel.TerminateCommandFromLauncher.Execute(null);
+                terminate.Execute(null);
             };
             setupEvent();
             setupCommand();
