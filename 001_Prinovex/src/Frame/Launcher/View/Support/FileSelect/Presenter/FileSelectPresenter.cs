@@ -111,6 +111,7 @@ namespace Prinovex.Frame.Launcher.View.Support.FileSelect.Presenter
                     // side's path. Cancelling the folder dialog returns early and keeps the old
                     // text.
                     var selectPath = ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK ? ofd.FileName : "";
+                    ofd.Dispose();
 
                     // Only AfterControlID selects the after box. Any other id fills the before
                     // box.
@@ -167,7 +168,8 @@ namespace Prinovex.Frame.Launcher.View.Support.FileSelect.Presenter
                     ViewModel.AfterText = after;
 
                     // Each check shows one message and stops. The order is empty, then existence,
-                    // then extension, then same path, then page size.
+                    // then extension (two folders skip it for the folder check below), then same
+                    // path, then page size.
                     if (Util.StringEx.empty(before))
                     {
                         ConfirmPresenter.runConfirm((string)Application.Current.FindResource("specify_before_file"),
@@ -200,7 +202,7 @@ namespace Prinovex.Frame.Launcher.View.Support.FileSelect.Presenter
                         return;
                     }
 
-                    if (!checkFile(before) || !checkFile(after))
+                    if (!(Directory.Exists(before) && Directory.Exists(after)) && (!checkFile(before) || !checkFile(after)))
                     {
                         ConfirmPresenter.runConfirm((string)Application.Current.FindResource("not_pdffile"),
                                                     (string)Application.Current.FindResource("confirm"),
@@ -208,9 +210,9 @@ namespace Prinovex.Frame.Launcher.View.Support.FileSelect.Presenter
                         return;
                     }
 
-                    // This is a plain string comparison, so the same file written with different
-                    // case or form counts as different. A true dialog result stops the run.
-                    if (before == after)
+                    // Letter case is ignored, as in Windows paths; a path written in another form
+                    // still counts as different. A true dialog result stops the run.
+                    if (string.Equals(before, after, StringComparison.OrdinalIgnoreCase))
                     {
                         var result = ConfirmPresenter.runConfirm((string)Application.Current.FindResource("samefile"),
                                                                  (string)Application.Current.FindResource("confirm"),
