@@ -238,8 +238,10 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
                     };
 
                     // A cancelled dialog leaves the box as it is; a pick goes into the box.
-                    if (commonDialog.ShowDialog() != DialogResult.OK) return;
+                    var picked = commonDialog.ShowDialog() == DialogResult.OK;
                     string selectedPath = commonDialog.FileName;
+                    commonDialog.Dispose();
+                    if (!picked) return;
 
                     // 変換後ファイル選択
                     if (id.Equals(this.AfterControlID))
@@ -279,7 +281,8 @@ namespace Prinovex.Frame.Launcher.ViewModel.Support
                     }
 
                     // 元のファイルパスと変換後のファイルパスが同じ場合確認する
-                    if (beforePath == afterPath)
+                    // Letter case is ignored, as in Windows paths.
+                    if (string.Equals(beforePath, afterPath, StringComparison.OrdinalIgnoreCase))
                     {
                         // Returning when runConfirm gives true means the chosen button cancels the
                         // run. Swapping the meaning of the buttons would change whether the
