@@ -204,5 +204,36 @@ namespace Prinovex.Tests
             Assert.Equal(Path.Combine(dir, "_1s.png"), diff_data.getDiffStampThumbnailFullFilePath(1));
             Assert.Null(diff_data.getDiffFileFullPath(2));
         }
+
+        /// <summary>
+        /// Each call copies the PDF into a folder named by a time-salted hash and names the page image in that
+        /// folder; calls in the same millisecond share the folder, whose copy is then there already.
+        /// </summary>
+        [Fact]
+        public void CreateImagesNamesThePageInTheFolderOfItsCopyCallAfterCall()
+        {
+            var dir = TestFiles.TempDir();
+            var pdf = Path.Combine(dir, "a.pdf");
+            using (var stream = new FileStream(pdf, FileMode.Create))
+            {
+                var doc = new Document(PageSize.A4);
+                PdfWriter.GetInstance(doc, stream);
+                doc.Open();
+                doc.Add(new Paragraph("1"));
+                doc.Close();
+            }
+            PDFManager.resetInstance();
+            var folders = new HashSet<string>();
+            for (var i = 0; i < 20; i++)
+            {
+                var image = PDFManager.Instance.createImages(i, pdf, i == 0);
+                var folder = Path.GetDirectoryName(image);
+                folders.Add(folder);
+                Assert.Equal(i == 0 ? "_0.png" : i + ".png", Path.GetFileName(image));
+                Assert.True(File.Exists(Path.Combine(folder, Path.GetFileName(folder) + ".pdf")), image);
+            }
+            foreach (var folder in folders) Directory.Delete(folder, true);
+            Directory.Delete(dir, true);
+        }
     }
 }

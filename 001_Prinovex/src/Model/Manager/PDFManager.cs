@@ -379,15 +379,16 @@ namespace Prinovex.Model.Manager
             }
 
             var copy_path = Path.Combine(directory, hash + ".pdf");
-            // File.Copy throws if the copy already exists, as on a second call for the same file.
-            File.Copy(pdf_path, copy_path);
+            // The copy may already exist: a second call for the same file within the same
+            // millisecond gets the same hash folder, so it is overwritten.
+            File.Copy(pdf_path, copy_path, true);
 
             if (thumbnail_check)
             {
-                return Path.Combine(pdf_path, "_" + index + ".png");
+                return Path.Combine(directory, "_" + index + ".png");
             }
 
-            return Path.Combine(pdf_path, index + ".png");
+            return Path.Combine(directory, index + ".png");
         }
 
         /// <summary>
