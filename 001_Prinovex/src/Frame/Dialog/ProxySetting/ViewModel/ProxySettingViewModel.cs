@@ -82,7 +82,7 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
             // constructor with the loaded value and sets ProxyIsEnabled before the view binds.
             AutoAcquisitionChecked.Subscribe(result =>
             {
-                var color = result ? Colors.LightGray : Colors.Black;
+                var color = result || !AvailableProxyChecked.Value ? Colors.LightGray : Colors.Black;
                 SettingProxyInfoHeaderTextColor.Value = new SolidColorBrush(color);
 
                 // Manual host and port entry is enabled only when auto-acquisition is off.
@@ -128,8 +128,9 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
             //疎通確認ボタン押下
             this.PingCommand.Subscribe(async _ =>
             {
-                // Any exception from saving or pinging is swallowed so an async void handler
-                // cannot crash the application.
+                // Any exception from saving or pinging is caught so an async void handler cannot
+                // crash the application; it hides the loading overlay and is reported as a failed
+                // test.
                 try
                 {
                     // The test pushes the current input into the shared ProxyInfoManager without
@@ -140,14 +141,17 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
                 }
                 catch (Exception)
                 {
+                    LoadingViewVisiblity.Value = Visibility.Collapsed;
+                    ConfirmPresenter.runConfirm((string)Application.Current.FindResource("conn_failed_msg"), (string)Application.Current.FindResource("conn_result"), ConfirmType.OKOnly, false);
                 }
             }).AddTo(Disposables);
 
             //OKボタン押下
             this.SaveAndCloseCommand.Subscribe(async _ =>
             {
-                // Persists without running CheckInfo, so empty host, port or credentials are saved
-                // as entered.
+                // CheckInfo warns and keeps the dialog open when a manual proxy or authentication is
+                // on with empty host, port or credentials.
+                if (!CheckInfo()) return;
                 this.saveProxyInfo(true);
 
                 DialogResult dialogResult = new DialogResult();
@@ -165,8 +169,8 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
         //通信を行い、疎通確認を行う処理
         private async Task<bool> CheckConnect(bool conn_check_only = true)
         {
-            // The loading overlay is hidden only after Ping returns normally; if Ping throws it
-            // stays visible.
+            // The loading overlay is hidden here only after Ping returns normally; if Ping throws,
+            // the connection-test handler hides it.
             LoadingViewVisiblity.Value = Visibility.Visible;
             var result = await ServerAPI.Ping();
             LoadingViewVisiblity.Value = Visibility.Collapsed;
