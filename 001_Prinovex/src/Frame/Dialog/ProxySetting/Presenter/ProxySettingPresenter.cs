@@ -151,6 +151,11 @@ namespace Prinovex.Frame.Dialog.ProxySetting.Presenter
 			}
 
 			// pingみたいな軽い処理で接続を試す
+			// The entered values are applied first, so the ping goes through them; a failed test
+			// puts the previous ones back.
+			var instance = ProxyInfoManager.Instance;
+			var previous = (instance.ProxyEnable, instance.ProxyAddress, instance.ProxyPort);
+			(instance.ProxyEnable, instance.ProxyAddress, instance.ProxyPort) = (enable, address, port);
 			if (ResultCodeEx.isSuccess(await ServerAPI2.ping()))
 			{
 				// Success depends only on the result code returned by ServerAPI2.ping.
@@ -158,6 +163,7 @@ namespace Prinovex.Frame.Dialog.ProxySetting.Presenter
 			}
 			else
 			{
+				(instance.ProxyEnable, instance.ProxyAddress, instance.ProxyPort) = previous;
 				// 警告表示
 				ConfirmPresenter.runConfirm("接続に失敗しました。プロキシ情報をご確認ください。", "警告", ConfirmType.OKOnly, false);
 				return false;
