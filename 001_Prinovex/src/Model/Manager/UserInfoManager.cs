@@ -607,6 +607,7 @@ namespace Prinovex.Model.Manager
             Trace.WriteLine($"オフライン期限: {result.LimitDate}");
             LimitDate = result.LimitDate;
             OfflineCount = result.OfflineCount;
+            StampStatus = result.StampStatus;
 
             LocaleNo = result.LocaleNo;
             LocaleStr = result.LocaleStr;
