@@ -78,8 +78,8 @@ namespace Prinovex.Frame.Dialog.Confirm.Presenter
             bool confirm_finish = true;
             ConfirmPresenter pres = null;
 
-            // The title argument is replaced here by the "confirm" resource before it is used.
-            title = (string)Application.Current.FindResource("confirm");
+            // An empty title is replaced here by the "confirm" resource before it is used.
+            if (string.IsNullOrEmpty(title)) title = (string)Application.Current.FindResource("confirm");
 
             if (pres == null)
             {
