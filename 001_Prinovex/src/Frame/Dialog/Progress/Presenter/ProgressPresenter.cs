@@ -410,7 +410,7 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
                             ImageAttributes ia = new ImageAttributes();
                             ia.SetColorMatrix(cmx, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                            g.DrawImage(stamp, new RectangleF(x, y, x_ratio, y_ratio));
+                            g.DrawImage(stamp, System.Drawing.Rectangle.Round(new RectangleF(x, y, x_ratio, y_ratio)), 0, 0, stamp.Width, stamp.Height, GraphicsUnit.Pixel, ia);
 
                             bmp.Save(stamped_path, ImageFormat.Png);
 
