@@ -41,8 +41,8 @@ namespace Prinovex.Frame.Dialog.Thumbnail.PageSelect
         Visibility _loading_page_visibility = Visibility.Hidden;
 
         /// <summary>
-        /// Default text for a 32-bit OS. WarningText swaps in the 64-bit text on read, so this
-        /// value is shown only when Is64BitOperatingSystem is false.
+        /// Default text for a 32-bit process. WarningText swaps in the 64-bit text on read, so this
+        /// value is shown only when Is64BitProcess is false.
         /// </summary>
         string _warning_text = "ご使用中の環境は、３２ビット環境です。" + Environment.NewLine +
                                    "同環境では、Ａ１サイズ以上のデータの場合エラーが発生することが" + Environment.NewLine +
@@ -406,15 +406,15 @@ namespace Prinovex.Frame.Dialog.Thumbnail.PageSelect
 
 
         /// <summary>
-        /// Chosen on every read from the OS bitness, not the process bitness. The 64-bit text
-        /// overwrites the field, so after one read on a 64-bit OS the 32-bit text is never returned
-        /// again.
+        /// Chosen on every read from the process bitness, not the OS bitness. The 64-bit text
+        /// overwrites the field, so after one read in a 64-bit process the 32-bit text is never
+        /// returned again.
         /// </summary>
         public string WarningText
         {
             get
             {
-                if (Environment.Is64BitOperatingSystem == true)
+                if (Environment.Is64BitProcess == true)
                 {
                     _warning_text = "ご使用中の環境は、６４ビット環境です。" + Environment.NewLine +
                                     "同環境では、Ａ０サイズ以上のデータの場合エラーが発生することが" + Environment.NewLine +

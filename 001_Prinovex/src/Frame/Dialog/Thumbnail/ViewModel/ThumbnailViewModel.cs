@@ -436,9 +436,9 @@ namespace Prinovex.Frame.Dialog.Thumbnail.ViewModel
 		public string WarningText
 		{
 			get {
-				// This checks the operating system, not the process bitness. The 32-bit text from
-				// the field initializer is replaced on every read on a 64-bit OS.
-				if (System.Environment.Is64BitOperatingSystem)
+				// This checks the process bitness, not the operating system. The 32-bit text from
+				// the field initializer is replaced on every read in a 64-bit process.
+				if (System.Environment.Is64BitProcess)
 				{
 					_warning_text = "ご使用中の環境は、６４ビット環境です。" + System.Environment.NewLine + "同環境では、Ａ０サイズ以上のデータの場合エラーが発生することが"
 					+ System.Environment.NewLine + "考えられますので、Ａ１サイズ以下でのご使用をお願いします。";
