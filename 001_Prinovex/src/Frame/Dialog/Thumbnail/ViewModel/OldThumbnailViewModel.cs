@@ -81,6 +81,7 @@ namespace Prinovex.Frame.Dialog.Thumbnail.ViewModel
 			RunZoomCommand = null;
 			RunSettingColorCommand = null;
 			RunCheckboxesHeightSetCommand = null;
+			RunCreateThumbnailCancelCommand = null;
 			// The fields are set directly, so no PropertyChanged is raised and the setter's guard
 			// is bypassed; the list getters return null after this.
 			this._prev_thumbnai_list = null;
@@ -430,9 +431,9 @@ namespace Prinovex.Frame.Dialog.Thumbnail.ViewModel
 		public string WarningText
 		{
 			get {
-				// This checks the operating system, not the process. A 32-bit process on a 64-bit
-				// OS still gets the 64-bit text. No change notification is raised for this text.
-				if (System.Environment.Is64BitOperatingSystem)
+				// This checks the process, not the operating system, so a 32-bit process on a
+				// 64-bit OS keeps the 32-bit text. No change notification is raised for this text.
+				if (System.Environment.Is64BitProcess)
 				{
 					_warning_text = $"{Application.Current.FindResource("warningtext64_0")}{System.Environment.NewLine}{Application.Current.FindResource("warningtext64_1")}{System.Environment.NewLine}{Application.Current.FindResource("warningtext64_2")}";
 				}
