@@ -349,8 +349,10 @@ namespace Prinovex.Frame.Dialog.Thumbnail.ViewModel.PageSelect
             {
                 // This runs a WMI query on every read of the property and is never cached. The
                 // text is rebuilt from the installed memory each time.
-                var mc = new ManagementClass("Win32_OperatingSystem");
-                foreach (var mo in mc.GetInstances())
+                // The class, its instance collection and each instance are disposed after use.
+                using (var mc = new ManagementClass("Win32_OperatingSystem"))
+                using (var instances = mc.GetInstances())
+                foreach (var mo in instances)
                 {
                     // If there are several instances, the last one decides the text. If there are
                     // none, the previously built text is returned, which is null before the first
@@ -366,6 +368,7 @@ namespace Prinovex.Frame.Dialog.Thumbnail.ViewModel.PageSelect
                     {
                         _warning_text = Application.Current.FindResource("warningtext_0") + str + Application.Current.FindResource("warningtext_1") + Environment.NewLine + Application.Current.FindResource("warningtext_p2_1") + Environment.NewLine + Application.Current.FindResource("warningtext_p2_2");
                     }
+                    mo.Dispose();
                 }
                 return _warning_text;
             }
