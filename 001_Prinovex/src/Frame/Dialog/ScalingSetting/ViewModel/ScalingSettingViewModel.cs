@@ -151,7 +151,8 @@ namespace Prinovex.Frame.Dialog.ScalingSetting.ViewModel {
         .Subscribe(_ => {
           var parameters = new DialogParameters();
           parameters.Add( "select_scaling_type", SelectScalingType );
-          parameters.Add( "all_page", AllAutoScalingChecked.Value );
+          // A tick left from Auto or AutoPlus counts only while the option is enabled.
+          parameters.Add( "all_page", AllAutoScalingChecked.Value && AllAutoScalingEnabled.Value );
           // This sends the index 0 to 5, not the fractional threshold.
           parameters.Add( "match_par_value", DistortionMatchParcent.Value );
           parameters.Add( "save", true );
