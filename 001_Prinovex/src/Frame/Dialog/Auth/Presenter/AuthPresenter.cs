@@ -39,8 +39,9 @@ namespace Prinovex.Frame.Dialog.Auth.Presenter
             setupCommand();
             
             // Runs on a thread-pool thread, so the constructor returns before account data and the
-            // version check arrive; the fields show their defaults until then.
+            // version check arrive; the fields show their defaults until then. A failure is logged.
             var t = Task.Run(async () => { await setupAccount(); });
+            t.ContinueWith(done => Log.write(done.Exception), TaskContinuationOptions.OnlyOnFaulted);
             
         }
 
@@ -132,9 +133,10 @@ namespace Prinovex.Frame.Dialog.Auth.Presenter
                         else
                         {
                             ConfirmPresenter.runConfirm((string)Application.Current.FindResource("not_exist_updatemanagerapp_exe"), (string)Application.Current.FindResource("warning"), Prinovex.Frame.Dialog.Confirm.Presenter.ConfirmType.CloseOnly,true);
+                            return;
                         }
-                        // This runs after either branch, so every process named Prinovex is killed
-                        // even when the updater file was not found.
+                        // Reached only once the updater has started: every process named Prinovex
+                        // is killed so that it can replace them.
                         var mainmodule = Process.GetProcessesByName("Prinovex");
                         foreach (Process proc in mainmodule)
                         {
