@@ -784,6 +784,8 @@ namespace Prinovex.Frame.Main.Presenter
             this.ViewModel.IsEnabledMainMenuControl = true;
 
             this.ViewModel.StampStatus = UserInfoManager.Instance.StampStatus;
+            // The stamp button follows the restored status, so its first press turns it off.
+            StampManagement.Value = UserInfoManager.Instance.StampStatus != StampStatus.None;
 
             var info = DiffInfo.clone();
             info.Use_bulur = false;
