@@ -230,7 +230,7 @@ namespace Prinovex.Model
         public void Transform(double x, double y)
         {
             Left += x;
-            Width += y;
+            Top += y;
         }
 
         /// <summary>

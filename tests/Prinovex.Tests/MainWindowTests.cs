@@ -19,6 +19,14 @@ namespace Prinovex.Tests
             return data;
         }
 
+        [Fact]
+        public void ARectangleMovedDownKeepsItsSize()
+        {
+            var rect = new DoubleRect { Left = 10, Top = 20, Width = 30, Height = 40 };
+            rect.Transform(5, 7);
+            Assert.Equal(new[] { 15.0, 27, 30, 40 }, new[] { rect.Left, rect.Top, rect.Width, rect.Height });
+        }
+
         // Arrow keys, then the scale and rotate editors, as MainPresenter.offerTranslate and TransformAsync do.
         [Fact]
         public void ManualMoveScaleAndRotateStayWithTheirPageAndItsCorrectionSlot()
