@@ -9,8 +9,7 @@ namespace Prinovex.Model
 {
     /// <summary>
     /// Converts a PDF into one PNG and one thumbnail per page using Magick.NET. One instance keeps
-    /// its working directory and page size list across runs, so reuse it only for the same
-    /// document.
+    /// its page size list across runs, so reuse it only for the same document.
     /// </summary>
     public class MNPDFConverter
     {
@@ -34,7 +33,7 @@ namespace Prinovex.Model
         private string TmpDirectoryPath { get; set; }
         /// <summary>
         /// Stays null until a conversion has copied the PDF. After that it returns the working
-        /// directory, and the path helpers below prefer it over their arguments.
+        /// directory, and createTmpImagePath prefers it over its argument.
         /// </summary>
         public Func<string> OnGetTmpDirectoryPath { get; private set; }
 
@@ -118,8 +117,8 @@ namespace Prinovex.Model
 
             return Task.Factory.StartNew(() =>
             {
-                // The hash names both the working directory and the copied file, so the same PDF
-                // path always maps to the same folder.
+                // The hash, of the path and the current time, names both the working directory and
+                // the copied file, so each run has a folder of its own.
                 var hash = HashGenerator.run(pdf_path);
                 var tmp_path = "";
 
@@ -134,8 +133,6 @@ namespace Prinovex.Model
                 }
 
                 var tmp_copy_path = System.IO.Path.Combine(tmp_path, string.Format("{0}.pdf", hash));
-                // File.Copy does not overwrite. If the copy from an earlier run of the same file
-                // is still there, this throws and the task faults instead of returning false.
                 System.IO.File.Copy(pdf_path, tmp_copy_path);
                 OnGetTmpDirectoryPath = () => { return tmp_path; };
 
@@ -167,7 +164,6 @@ namespace Prinovex.Model
                         page_number = getCurrentPage(i, num_pages);
                         if (page_number < 0)
                         {
-                            result = false;
                             break;
                         }
 
@@ -186,17 +182,18 @@ namespace Prinovex.Model
                         var thumb_path = createTmpImagePath(i, tmp_path, ImageType.Thumbnail);
 
                         // A failed save skips the thumbnail and the callback, but the loop goes on
-                        // to the next page. The result is overwritten by each page.
-                        result = pdf_converter.savePage2Image(tmp_image, page_size, image_path);
-                        if (result)
+                        // to the next page. The run then reports false.
+                        var saved = pdf_converter.savePage2Image(tmp_image, page_size, image_path);
+                        if (saved)
                         {
-                            result = createThumbnail(image_path, thumb_path, page_size);
+                            saved = createThumbnail(image_path, thumb_path, page_size);
                         }
 
-                        if (result)
+                        if (saved)
                         {
                             OnCreatedImage?.execute(thumb_path, i);
                         }
+                        result &= saved;
 
                         // The page image is released before the stop check, so stopping never
                         // leaves a native page object open.
@@ -294,20 +291,20 @@ namespace Prinovex.Model
         /// <summary>
         /// PDFの変換に利用するテンポラリーディレクトリのパスを取得する
         /// </summary>
-        /// <param name="pdf_path">PDFファイルのパス</param>
+        /// <param name="pdf_path">PDFファイルのパス、または作業フォルダ(その中に作る)</param>
         /// <returns></returns>
         private string createTmpDirectory(string pdf_path, string hash)
         {
-            // The first directory created is cached for the life of the instance. Later calls
-            // return it whatever pdf_path and hash are passed.
-            if (TmpDirectoryPath != null)
+            // The directory is cached for its hash only: a later run (its hash is new) gets its
+            // own folder.
+            if (TmpDirectoryPath != null && System.IO.Path.GetFileName(TmpDirectoryPath) == hash)
             {
                 return TmpDirectoryPath;
             }
 
-            // On the first run the callback is still unset, so the base is the roaming application
-            // data folder, giving <AppData>\Prinovex5\<hash>.
-            var path = OnGetTmpDirectoryPath?.execute(null);
+            // A working folder passed by the caller is the base, else the roaming application
+            // data folder, giving <base>\Prinovex5\<hash>.
+            var path = System.IO.Directory.Exists(pdf_path) ? pdf_path : null;
             if(path == null)
             {
                 path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);

@@ -172,7 +172,6 @@ namespace Prinovex.Model
                         page_number = getCurrentPage(i, num_pages);
                         if (page_number < 0)
                         {
-                            result = false;
                             break;
                         }
 
@@ -196,16 +195,18 @@ namespace Prinovex.Model
                         // reach the renderer.
                         var mpage_size = new MSize() { Width = page_size.Width, Height = page_size.Height };
 
-                        result = pdf_converter.savePage2Image(tmp_page, mpage_size, image_path);
-                        if (result)
+                        var saved = pdf_converter.savePage2Image(tmp_page, mpage_size, image_path);
+                        if (saved)
                         {
-                            result = createThumbnail(image_path, thumb_path, page_size);
+                            saved = createThumbnail(image_path, thumb_path, page_size);
                         }
 
-                        if (result)
+                        if (saved)
                         {
                             OnCreatedImage?.execute(thumb_path, i);
                         }
+                        // A failed page does not stop the others, but the run then reports false.
+                        result &= saved;
 
                         pdf_converter.disposePageObj(tmp_page);
                         
@@ -303,16 +304,17 @@ namespace Prinovex.Model
         /// <summary>
         /// PDFの変換に利用するテンポラリーディレクトリのパスを取得する
         /// </summary>
-        /// <param name="pdf_path">PDFファイルのパス</param>
+        /// <param name="pdf_path">PDFファイルのパス、または作業フォルダ(その中に作る)</param>
         /// <returns></returns>
         private string createTmpDirectory(string pdf_path, string hash)
         {
-            if (TmpDirectoryPath != null)
+            // Kept only for the same hash: a later conversion (its hash is new) gets its own folder.
+            if (TmpDirectoryPath != null && System.IO.Path.GetFileName(TmpDirectoryPath) == hash)
             {
                 return TmpDirectoryPath;
             }
 
-            var path = OnGetTmpDirectoryPath?.execute(null);
+            var path = System.IO.Directory.Exists(pdf_path) ? pdf_path : null;
             if (path == null)
             {
                 path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);

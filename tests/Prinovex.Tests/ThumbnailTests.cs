@@ -102,6 +102,38 @@ namespace Prinovex.Tests
         }
 
         /// <summary>
+        /// A conversion that renders every page reports success, and another PDF on the same converter
+        /// gets its own folder.
+        /// </summary>
+        [Fact]
+        public void PDFConverterReportsSuccessAndPutsAnotherPDFInItsOwnFolder()
+        {
+            var dir = TestFiles.TempDir();
+            var pdfs = new[] { Path.Combine(dir, "a.pdf"), Path.Combine(dir, "b.pdf") };
+            foreach (var pdf in pdfs)
+            {
+                using (var stream = new FileStream(pdf, FileMode.Create))
+                {
+                    var doc = new Document(PageSize.A4);
+                    PdfWriter.GetInstance(doc, stream);
+                    doc.Open();
+                    doc.Add(new Paragraph(pdf));
+                    doc.Close();
+                }
+            }
+            PDFConverter.initializeEngine();
+            var converter = new PDFConverter();
+            Assert.True(converter.asyncConvertPDF2Image(pdfs[0]).Result);
+            var first = converter.OnGetTmpDirectoryPath();
+            Assert.True(converter.asyncConvertPDF2Image(pdfs[1]).Result);
+            Assert.NotEqual(first, converter.OnGetTmpDirectoryPath());
+            Assert.True(File.Exists(Path.Combine(first, "0.png")));
+            Directory.Delete(first, true);
+            Directory.Delete(converter.OnGetTmpDirectoryPath(), true);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
         /// Page images are read as one-page TIFFs: one pixel a point, a landscape A4 snapped to A4 and kept
         /// landscape.
         /// </summary>
