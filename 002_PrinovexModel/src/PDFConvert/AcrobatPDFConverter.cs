@@ -55,10 +55,10 @@ namespace Prinovex.Model.PDFConvert
         {
             NativeConverter = createAcrobatPDFConverter();
             // If creation fails the handle stays zero, so the path is not loaded and Dispose skips
-            // native cleanup.
-            if (NativeConverter != IntPtr.Zero)
+            // native cleanup. A PDF that fails to load releases the handle the same way.
+            if (NativeConverter != IntPtr.Zero && !initializeAcrobatPDFConverter(NativeConverter, pdf_path))
             {
-                initializeAcrobatPDFConverter(NativeConverter, pdf_path);
+                Dispose();
             }
         }
         ~AcrobatPDFConverter()
@@ -92,7 +92,8 @@ namespace Prinovex.Model.PDFConvert
         }
         public int getNumOfPages()
         {
-            return getNumOfPagesFromAcrobatPDFConverter(NativeConverter);
+            // -1, as for an unreadable PDF, when nothing is loaded.
+            return NativeConverter == IntPtr.Zero ? -1 : getNumOfPagesFromAcrobatPDFConverter(NativeConverter);
         }
         public IntPtr loadPage(int page)
         {

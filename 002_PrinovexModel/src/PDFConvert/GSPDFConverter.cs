@@ -8,7 +8,7 @@ namespace Prinovex.Model.PDFConvert
 {
     /// <summary>
     /// Wraps one native converter handle for one PDF path. Every instance method forwards that
-    /// handle. After Dispose, or after a failed create, the handle passed on is IntPtr.Zero.
+    /// handle. After Dispose, or after a failed create or load, the handle passed on is IntPtr.Zero.
     /// </summary>
     public class GSPDFConverter : IPDFConverter, IDisposable
     {
@@ -94,11 +94,11 @@ namespace Prinovex.Model.PDFConvert
         public GSPDFConverter(string pdf_path)
         {
             // If creation yields a zero handle, the path is never loaded and the instance keeps
-            // the zero handle.
+            // the zero handle. A PDF that fails to load releases the handle the same way.
             NativeConverter = createGSPDFConverter();
-            if (NativeConverter != IntPtr.Zero)
+            if (NativeConverter != IntPtr.Zero && !initializeGSPDFConverter(NativeConverter, pdf_path))
             {
-                initializeGSPDFConverter(NativeConverter, pdf_path);
+                Dispose();
             }
         }
 
@@ -135,7 +135,8 @@ namespace Prinovex.Model.PDFConvert
         }
         public int getNumOfPages()
         {
-            return getNumOfPagesFromGSPDFConverter(NativeConverter);
+            // -1, as for an unreadable PDF, when nothing is loaded.
+            return NativeConverter == IntPtr.Zero ? -1 : getNumOfPagesFromGSPDFConverter(NativeConverter);
         }
         public IntPtr loadPage(int page)
         {
