@@ -199,14 +199,14 @@ namespace Prinovex.Model
             ref MSize prev_size
             )
         {
-
+            IntPtr prev_ptr = IntPtr.Zero, post_ptr = IntPtr.Zero;
             try
             {
                 // Exactly three point pairs are marshalled, so prev_point and post_point need at
                 // least three elements each. With fewer, or with a null array, the exception is
                 // caught and a default ImageBridge is returned.
-                IntPtr prev_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PointD)) * 3);
-                IntPtr post_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PointD)) * 3);
+                prev_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PointD)) * 3);
+                post_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(PointD)) * 3);
                 bool is_32bits = true;
                 if (System.IntPtr.Size == 8) { is_32bits = false; }
                 // Rebuilding the IntPtr from its integer value yields the same address. The copies
@@ -248,6 +248,12 @@ namespace Prinovex.Model
                 // default ImageBridge. Callers cannot tell this apart from a native result except
                 // by its default contents.
                 return new ImageBridge();
+            }
+            finally
+            {
+                // The native call only reads the points, so both blocks are freed once it returns.
+                Marshal.FreeHGlobal(prev_ptr);
+                Marshal.FreeHGlobal(post_ptr);
             }
 
 
@@ -364,13 +370,14 @@ namespace Prinovex.Model
 
         )
         {
+            IntPtr ptr = IntPtr.Zero;
             try
             {
                 System.Diagnostics.Trace.WriteLine("CHECK ImageDiffManager_自動補正あり: " + prev_path + ", " + post_path + " ");
                 // rects.Count() on a null array throws, which is caught below and turns into a
                 // default ImageBridge. An empty array sends a count of zero.
                 int size = rects.Count();
-                IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MRect)) * size);
+                ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MRect)) * size);
                 bool is_32bits = true;
                 if (System.IntPtr.Size == 8) { is_32bits = false; }
                 long ptr_alias = is_32bits ? ptr.ToInt32() : ptr.ToInt64();
@@ -402,6 +409,10 @@ namespace Prinovex.Model
             {
                 return new ImageBridge();
             }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
         }
 
 
@@ -431,14 +442,14 @@ namespace Prinovex.Model
                                     ref MSize prevSize
                             )
         {
-
+            IntPtr ptr = IntPtr.Zero;
             try
             {
                 System.Diagnostics.Trace.WriteLine("CHECK ImageDiffManager_サブレイヤ自動補正あり: " + prevPath + ", " + postPath + " ");
                 // Same handling as the perspective variant: a null rects array ends in the catch,
                 // and an empty one sends a count of zero.
                 int size = rects.Count();
-                IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MRect)) * size);
+                ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MRect)) * size);
                 bool is_32bits = true;
                 if (System.IntPtr.Size == 8) { is_32bits = false; }
                 long ptr_alias = is_32bits ? ptr.ToInt32() : ptr.ToInt64();
@@ -469,6 +480,10 @@ namespace Prinovex.Model
             catch (Exception)
             {
                 return new ImageBridge();
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
             }
         }
 
@@ -503,7 +518,10 @@ namespace Prinovex.Model
                 r_ptr = IntPtr.Add(r_ptr, Marshal.SizeOf(typeof(MRect)));
             }
 
-            return marshallTestImageDiffManager(NativeManager, number_ptr, size, rtr_ptr, r_size);
+            var result = marshallTestImageDiffManager(NativeManager, number_ptr, size, rtr_ptr, r_size);
+            Marshal.FreeHGlobal(number_ptr);
+            Marshal.FreeHGlobal(rtr_ptr);
+            return result;
         }
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -568,7 +586,7 @@ namespace Prinovex.Model
             [In] string srcPath,
             [In] double canvas_width,
             [In] double canvas_height,
-            [In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] MPolyline[] polilines,
+            [In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 5)] MPolyline[] polilines,
             [In] int polilinesCount,
             [In] string outputDirPath,
             [In] ColorInfo colorInfo,

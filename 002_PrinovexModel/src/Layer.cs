@@ -13,7 +13,7 @@ namespace Prinovex.Model
         [MarshalAs(UnmanagedType.I4)]
         public int Label;
 
-        [MarshalAs(UnmanagedType.LPStruct)]
+        [MarshalAs(UnmanagedType.Struct)]
         public ImageBridge Image;
     }
 
@@ -23,7 +23,7 @@ namespace Prinovex.Model
         [MarshalAs(UnmanagedType.I4)]
         public int NumOfLayers;
 
-        [MarshalAs(UnmanagedType.LPStruct)]
+        [MarshalAs(UnmanagedType.SysInt)]
         public IntPtr LayersPtr;
     }
 }

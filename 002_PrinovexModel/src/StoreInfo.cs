@@ -11,7 +11,7 @@ namespace Prinovex.Model
         [MarshalAs(UnmanagedType.I4)]
         public int NumOfPostions;
 
-        [MarshalAs(UnmanagedType.LPStruct)]
+        [MarshalAs(UnmanagedType.SysInt)]
         public IntPtr PostionsPtr;
     }
 }
