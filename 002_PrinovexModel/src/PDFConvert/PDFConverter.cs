@@ -198,10 +198,10 @@ namespace Prinovex.Model.PDFConvert
                                    System.Drawing.Image stamp_image = null, int update_page = -1)
         {
             var tmp_path = "";
+            PdfReader reader = null;
 
             try
             {
-                PdfReader reader = null;
                 if(update_page != -1)
                 {
                     reader = new PdfReader(pdf_path);
@@ -246,19 +246,21 @@ namespace Prinovex.Model.PDFConvert
                             if (stamp_image != null)
                             {
                                 stamp_path = data.PagePath + "_stamped";
-                                Bitmap org = new Bitmap(data.PagePath);
-                                var graphics = Graphics.FromImage(org);
-                                // The stamp is one eighth of the page width, keeps the stamp's
-                                // aspect ratio and sits at the bottom edge, with a right margin of
-                                // a sixth of its width. Example: 1600 px wide with a 400x100 stamp
-                                // gives a 200x50 stamp at x = 1367.
-                                int w_n = org.Width / 8, 
-                                    h_n = (stamp_image.Height * w_n) / stamp_image.Width;
-                                graphics.DrawImage(stamp_image,
-                                                   org.Width - w_n - w_n / 6, org.Height - h_n,
-                                                   w_n, h_n);
-                                Console.WriteLine(stamp_path);
-                                org.Save(stamp_path, ImageFormat.Png);
+                                using (Bitmap org = new Bitmap(data.PagePath))
+                                using (var graphics = Graphics.FromImage(org))
+                                {
+                                    // The stamp is one eighth of the page width, keeps the stamp's
+                                    // aspect ratio and sits at the bottom edge, with a right margin of
+                                    // a sixth of its width. Example: 1600 px wide with a 400x100 stamp
+                                    // gives a 200x50 stamp at x = 1367.
+                                    int w_n = org.Width / 8, 
+                                        h_n = (stamp_image.Height * w_n) / stamp_image.Width;
+                                    graphics.DrawImage(stamp_image,
+                                                       org.Width - w_n - w_n / 6, org.Height - h_n,
+                                                       w_n, h_n);
+                                    Console.WriteLine(stamp_path);
+                                    org.Save(stamp_path, ImageFormat.Png);
+                                }
                                 images = iTextSharp.text.Image.GetInstance(new Uri(stamp_path));
                             }
                             else
@@ -303,6 +305,7 @@ namespace Prinovex.Model.PDFConvert
             catch (System.Exception ex)
             {
                 Log.write(ex);
+                reader?.Close();
                 if (File.Exists(tmp_path))
                 {
                     File.Delete(tmp_path);
@@ -459,7 +462,7 @@ namespace Prinovex.Model.PDFConvert
             var settings = new MagickReadSettings();
             settings.Density = new Density(100, 100);
             settings.FrameIndex = (uint)page;
-            settings.Format = MagickFormat.Png;
+            settings.Format = MagickFormat.Pdf;
             try
             {
                 using (MagickImageCollection collect = new MagickImageCollection()) 
