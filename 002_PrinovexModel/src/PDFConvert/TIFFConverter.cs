@@ -136,9 +136,11 @@ namespace Prinovex.Model.PDFConvert
             {
                 // Uses its own converter built on tiff_path, not this instance's handle. The same
                 // path is passed both to construction and as the output file.
-                var converter = new TIFFConverter(tiff_path);
-                // Despite its name, saveImages2PDF writes through the native TIFF save call.
-                return converter.saveImages2PDF(tiff_path, image_path, image_count);
+                using (var converter = new TIFFConverter(tiff_path))
+                {
+                    // Despite its name, saveImages2PDF writes through the native TIFF save call.
+                    return converter.saveImages2PDF(tiff_path, image_path, image_count);
+                }
             });
         }
 
@@ -190,8 +192,8 @@ namespace Prinovex.Model.PDFConvert
                     // comparing the native width and height. Square pages take the same branch as
                     // portrait ones.
                     var result = SizeEx.Create(0, 0, ROTATE.TYPE.CLOCK_WISE_0);
-                    result.Width = (int)(pdfsize.Width <= pdfsize.Height ? PageSize.A4.Height : PageSize.A4.Width);
-                    result.Height = (int)(pdfsize.Width <= pdfsize.Height ? PageSize.A4.Width : PageSize.A4.Height);
+                    result.Width = (int)(pdfsize.Width <= pdfsize.Height ? PageSize.A4.Width : PageSize.A4.Height);
+                    result.Height = (int)(pdfsize.Width <= pdfsize.Height ? PageSize.A4.Height : PageSize.A4.Width);
                     result.RotateType = ROTATE.TYPE.CLOCK_WISE_0;
                     // A size found by getSize replaces the A4 fallback, with its dimensions
                     // truncated to int and turned back when it matched with its sides swapped.

@@ -29,6 +29,10 @@ namespace Prinovex.Model.FileConverter.Util
             {
                 ret_size.Width = (int)(((double)org_size.Width / (double)org_size.Height) * ret_size.Height);
             }
+            if (ret_size.Width > org_size.Width || ret_size.Height > org_size.Height)
+            {
+                return org_size;
+            }
             return ret_size;
         }
     } // end of class
