@@ -117,8 +117,8 @@ namespace Prinovex.Model
 
             return Task.Factory.StartNew(() =>
             {
-                // The hash, of the path and the current time, names both the working directory and
-                // the copied file, so each run has a folder of its own.
+                // The hash, of the path, the time and a call count, names both the working
+                // directory and the copied file, so each run has a folder of its own.
                 var hash = HashGenerator.run(pdf_path);
                 var tmp_path = "";
 

@@ -130,6 +130,14 @@ namespace Prinovex.Tests
             Assert.True(File.Exists(Path.Combine(first, "0.png")));
             Directory.Delete(first, true);
             Directory.Delete(converter.OnGetTmpDirectoryPath(), true);
+
+            // The same PDF on both sides, started together, is converted twice, in two folders.
+            var other = new PDFConverter();
+            var both = new[] { converter.asyncConvertPDF2Image(pdfs[0]), other.asyncConvertPDF2Image(pdfs[0]) };
+            Assert.True(both[0].Result && both[1].Result);
+            Assert.NotEqual(converter.OnGetTmpDirectoryPath(), other.OnGetTmpDirectoryPath());
+            Directory.Delete(converter.OnGetTmpDirectoryPath(), true);
+            Directory.Delete(other.OnGetTmpDirectoryPath(), true);
             Directory.Delete(dir, true);
         }
 
@@ -238,8 +246,8 @@ namespace Prinovex.Tests
         }
 
         /// <summary>
-        /// Each call copies the PDF into a folder named by a time-salted hash and names the page image in that
-        /// folder; calls in the same millisecond share the folder, whose copy is then there already.
+        /// Each call copies the PDF into a folder of its own, named by its hash (calls in one millisecond
+        /// too), and names the page image in that folder.
         /// </summary>
         [Fact]
         public void CreateImagesNamesThePageInTheFolderOfItsCopyCallAfterCall()
@@ -264,6 +272,7 @@ namespace Prinovex.Tests
                 Assert.Equal(i == 0 ? "_0.png" : i + ".png", Path.GetFileName(image));
                 Assert.True(File.Exists(Path.Combine(folder, Path.GetFileName(folder) + ".pdf")), image);
             }
+            Assert.Equal(20, folders.Count);
             foreach (var folder in folders) Directory.Delete(folder, true);
             Directory.Delete(dir, true);
         }

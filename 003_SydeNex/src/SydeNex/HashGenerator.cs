@@ -6,6 +6,8 @@ namespace SydeNex
 {
     public static class HashGenerator
     {
+        private static long _count;
+
         /// <summary>
         /// md5でハッシュ生成
         /// </summary>
@@ -16,7 +18,11 @@ namespace SydeNex
             var ts = new TimeSpan(DateTime.Now.Ticks);
             var timestamp = (long)ts.TotalMilliseconds;
 
-            return mainGenerator(Encoding.UTF8.GetBytes(str + timestamp));
+            // The call count keeps two calls in the same millisecond (the same file on both
+            // sides) apart, so each gets a folder of its own.
+            var count = System.Threading.Interlocked.Increment(ref _count);
+
+            return mainGenerator(Encoding.UTF8.GetBytes(str + timestamp + "_" + count));
         }
 
         /// <summary>

@@ -379,9 +379,8 @@ namespace Prinovex.Model.Manager
             }
 
             var copy_path = Path.Combine(directory, hash + ".pdf");
-            // The copy may already exist: a second call for the same file within the same
-            // millisecond gets the same hash folder, so it is overwritten.
-            File.Copy(pdf_path, copy_path, true);
+            // Each call's hash, and so its folder, is new, even for the same file.
+            File.Copy(pdf_path, copy_path);
 
             if (thumbnail_check)
             {
