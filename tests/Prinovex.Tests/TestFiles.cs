@@ -26,5 +26,21 @@ namespace Prinovex.Tests
             }
             return path;
         }
+
+        /// <summary>
+        /// A one-page A4 PDF holding the given text.
+        /// </summary>
+        public static string Pdf(string path, string text)
+        {
+            using (var stream = new FileStream(path, FileMode.Create))
+            {
+                var doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4);
+                iTextSharp.text.pdf.PdfWriter.GetInstance(doc, stream);
+                doc.Open();
+                doc.Add(new iTextSharp.text.Paragraph(text));
+                doc.Close();
+            }
+            return path;
+        }
     }
 }

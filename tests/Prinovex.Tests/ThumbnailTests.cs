@@ -110,17 +110,7 @@ namespace Prinovex.Tests
         {
             var dir = TestFiles.TempDir();
             var pdfs = new[] { Path.Combine(dir, "a.pdf"), Path.Combine(dir, "b.pdf") };
-            foreach (var pdf in pdfs)
-            {
-                using (var stream = new FileStream(pdf, FileMode.Create))
-                {
-                    var doc = new Document(PageSize.A4);
-                    PdfWriter.GetInstance(doc, stream);
-                    doc.Open();
-                    doc.Add(new Paragraph(pdf));
-                    doc.Close();
-                }
-            }
+            foreach (var pdf in pdfs) TestFiles.Pdf(pdf, pdf);
             PDFConverter.initializeEngine();
             var converter = new PDFConverter();
             Assert.True(converter.asyncConvertPDF2Image(pdfs[0]).Result);
@@ -253,15 +243,7 @@ namespace Prinovex.Tests
         public void CreateImagesNamesThePageInTheFolderOfItsCopyCallAfterCall()
         {
             var dir = TestFiles.TempDir();
-            var pdf = Path.Combine(dir, "a.pdf");
-            using (var stream = new FileStream(pdf, FileMode.Create))
-            {
-                var doc = new Document(PageSize.A4);
-                PdfWriter.GetInstance(doc, stream);
-                doc.Open();
-                doc.Add(new Paragraph("1"));
-                doc.Close();
-            }
+            var pdf = TestFiles.Pdf(Path.Combine(dir, "a.pdf"), "1");
             PDFManager.resetInstance();
             var folders = new HashSet<string>();
             for (var i = 0; i < 20; i++)
