@@ -8,7 +8,7 @@ namespace SydeNex
 {
     public class DisplayAttributeBasedObjectDataProvider : ObjectDataProvider
     {
-        public static object GetEnumValues(Enum enum_obj)
+        public static object GetDisplayName(Enum enum_obj)
         {
             var display_attr = enum_obj.GetType()
                 .GetRuntimeField(enum_obj.ToString())
@@ -26,7 +26,7 @@ namespace SydeNex
         {
             return Enum.GetValues(type)
                        .OfType<Enum>()
-                       .Select(GetEnumValues)
+                       .Select(GetDisplayName)
                        .ToList();
         }
     }
