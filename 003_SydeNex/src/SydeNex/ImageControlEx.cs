@@ -28,12 +28,12 @@ namespace SydeNex
                 }
 
                 using(FileStream fileStream = System.IO.File.OpenRead(fpath))
-                using(var memStream      = new WrappingStream(fileStream)) {
+                using(var wrappingStream = new WrappingStream(fileStream)) {
                     var bmp = new BitmapImage();
                     bmp.BeginInit();
                     bmp.CreateOptions = BitmapCreateOptions.None;
                     bmp.CacheOption = BitmapCacheOption.OnLoad;
-                    bmp.StreamSource = memStream;
+                    bmp.StreamSource = wrappingStream;
                     bmp.EndInit();
                     bmp.Freeze();
                     return bmp;
