@@ -28,15 +28,15 @@ namespace SydeNex
                 return WaitHandle.WaitTimeout;
             }
 
-            int num = WaitHandle.WaitTimeout;
+            int wait_result = WaitHandle.WaitTimeout;
             int thread_sleep_time = DEFAULT_SLEEP_TIME;
             int rest;
             while(enableContinueSleep(ref from, time, out rest)) {
                 thread_sleep_time = Math.Min(rest, DEFAULT_SLEEP_TIME);
 
                 if(wait_handles != null) {
-                    num = WaitHandle.WaitAny(wait_handles, thread_sleep_time);
-                    if(num == WaitHandle.WaitTimeout) {
+                    wait_result = WaitHandle.WaitAny(wait_handles, thread_sleep_time);
+                    if(wait_result == WaitHandle.WaitTimeout) {
                         continue;
                     } else {
                         break;
@@ -45,7 +45,7 @@ namespace SydeNex
                     Thread.Sleep(thread_sleep_time);
                 }
             }
-            return num;
+            return wait_result;
         }
 
         private static bool enableContinueSleep(ref DateTime from, int ms_time, out int rest_time)
