@@ -15,8 +15,7 @@ namespace SydeNex
         /// <param name="str">String.</param>
         public static string run(string str)
         {
-            var ts = new TimeSpan(DateTime.Now.Ticks);
-            var timestamp = (long)ts.TotalMilliseconds;
+            var timestamp = (long)new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds;
 
             // The call count keeps two calls in the same millisecond (the same file on both
             // sides) apart, so each gets a folder of its own.
