@@ -508,19 +508,19 @@ namespace Prinovex.Model
             }
 
             int r_size = r_array.Count();
-            IntPtr rtr_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MRect)) * r_size);
-            // r_ptr advances through the block while rtr_ptr keeps the start passed as the array
+            IntPtr r_array_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MRect)) * r_size);
+            // r_ptr advances through the block while r_array_ptr keeps the start passed as the array
             // argument.
-            System.IntPtr r_ptr = new IntPtr(rtr_ptr.ToInt64());
+            System.IntPtr r_ptr = new IntPtr(r_array_ptr.ToInt64());
             for (int i = 0; i < r_size; i++)
             {
                 Marshal.StructureToPtr(r_array[i], r_ptr, true);
                 r_ptr = IntPtr.Add(r_ptr, Marshal.SizeOf(typeof(MRect)));
             }
 
-            var result = marshallTestImageDiffManager(NativeManager, number_ptr, size, rtr_ptr, r_size);
+            var result = marshallTestImageDiffManager(NativeManager, number_ptr, size, r_array_ptr, r_size);
             Marshal.FreeHGlobal(number_ptr);
-            Marshal.FreeHGlobal(rtr_ptr);
+            Marshal.FreeHGlobal(r_array_ptr);
             return result;
         }
 

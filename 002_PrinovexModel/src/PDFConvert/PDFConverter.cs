@@ -60,11 +60,11 @@ namespace Prinovex.Model.PDFConvert
 
                 for (int n = 0; n < nPageNum; n++)
                 {
-                    Rectangle size0 = reader.GetPageSize(n + 1);
+                    Rectangle raw_size = reader.GetPageSize(n + 1);
 
                     // The raw width and height are truncated to whole points before matching, and
                     // each side may differ from a standard size by up to 10 points.
-                    var A4info = getSize((int)size0.Width, (int)size0.Height);
+                    var sheet = getSize((int)raw_size.Width, (int)raw_size.Height);
 
                     // Default: A4 in the page's own orientation (portrait when width <= height),
                     // unrotated. getSize never returns null, so the branch below always overwrites
@@ -72,27 +72,27 @@ namespace Prinovex.Model.PDFConvert
                     SizeEx size = SizeEx.Create(0, 0);
                     // Both sides use the same width <= height test, so a square page comes out
                     // portrait.
-                    size.Width = size0.Width <= size0.Height ? (int)PageSize.A4.Width : (int)PageSize.A4.Height;
-                    size.Height = size0.Width <= size0.Height ? (int)PageSize.A4.Height : (int)PageSize.A4.Width;
+                    size.Width = raw_size.Width <= raw_size.Height ? (int)PageSize.A4.Width : (int)PageSize.A4.Height;
+                    size.Height = raw_size.Width <= raw_size.Height ? (int)PageSize.A4.Height : (int)PageSize.A4.Width;
                     size.RotateType = ROTATE.TYPE.CLOCK_WISE_0;
 
-                    if (A4info != null)
+                    if (sheet != null)
                     {
                         var angle = reader.GetPageRotation(n + 1);
                         // Swap width and height when the sheet matched rotated and /Rotate is near
                         // 0 or 180, or matched upright and /Rotate is near 90 or 270, so the
                         // result is the sheet as displayed.
-                        if ((A4info.Item2 && ((angle >= 342.5 || angle <= 22.5) || (angle >= 157.5 && angle <= 202.5))) ||
-                            (!A4info.Item2 && ((angle >= 67.5 && angle <= 112.5) || (angle >= 247.5 && angle <= 292.5))))
+                        if ((sheet.Item2 && ((angle >= 342.5 || angle <= 22.5) || (angle >= 157.5 && angle <= 202.5))) ||
+                            (!sheet.Item2 && ((angle >= 67.5 && angle <= 112.5) || (angle >= 247.5 && angle <= 292.5))))
                         {
                             //  回転することになったので、width と heightを入れ替える
-                            size.Width = (int)A4info.Item1.Height;
-                            size.Height = (int)A4info.Item1.Width;
+                            size.Width = (int)sheet.Item1.Height;
+                            size.Height = (int)sheet.Item1.Width;
                         }
                         else
                         {
-                            size.Width = (int)A4info.Item1.Width;
-                            size.Height = (int)A4info.Item1.Height;
+                            size.Width = (int)sheet.Item1.Width;
+                            size.Height = (int)sheet.Item1.Height;
                         }
                     }
                     
@@ -135,8 +135,8 @@ namespace Prinovex.Model.PDFConvert
                             document.NewPage();
 
                             // ページをimportしてページ上に当て込む
-                            PdfImportedPage page2 = writer.GetImportedPage(reader, idx);
-                            cb.AddTemplate(page2, 1, 0, 0, 1, 0, 0);
+                            PdfImportedPage importedPage = writer.GetImportedPage(reader, idx);
+                            cb.AddTemplate(importedPage, 1, 0, 0, 1, 0, 0);
                             document.Close();
                         };
                     }
@@ -173,8 +173,8 @@ namespace Prinovex.Model.PDFConvert
                         document.NewPage();
 
                         // ページをimportしてページ上に当て込む
-                        PdfImportedPage page2 = writer.GetImportedPage(reader, page_num);
-                        cb.AddTemplate(page2, 1, 0, 0, 1, 0, 0);
+                        PdfImportedPage importedPage = writer.GetImportedPage(reader, page_num);
+                        cb.AddTemplate(importedPage, 1, 0, 0, 1, 0, 0);
                         document.Close();
 
                     }
@@ -467,14 +467,14 @@ namespace Prinovex.Model.PDFConvert
             {
                 using (MagickImageCollection collect = new MagickImageCollection()) 
                 {
-                    var c1 = new MagickImage(_pdf_path, settings);
-                    var c2 = new MagickImage(c1.BackgroundColor, c1.Width, c1.Height);
+                    var rendered = new MagickImage(_pdf_path, settings);
+                    var background = new MagickImage(rendered.BackgroundColor, rendered.Width, rendered.Height);
 
-                    collect.Add(c2);
-                    collect.Add(c1);
+                    collect.Add(background);
+                    collect.Add(rendered);
 
                     var flat = (MagickImage)collect.Flatten();
-                    c1.Dispose(); c2.Dispose();
+                    rendered.Dispose(); background.Dispose();
                     return flat;
                 }               
             }
