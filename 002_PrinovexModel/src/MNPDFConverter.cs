@@ -39,7 +39,7 @@ namespace Prinovex.Model
 
         public Action<int> OnGetPageCount { private get; set; }
 
-        public List<MSize> OnGetPageSize
+        public List<MSize> PageSizes
         {
             get
             {
