@@ -43,7 +43,7 @@ namespace Prinovex.Model
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern IntPtr createImageDiffManager();
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
-        static extern void disposeImageDiffManager(IntPtr obj);
+        static extern void disposeImageDiffManager(IntPtr manager);
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern void ReturnBackImagePtr(IntPtr obj);
 
@@ -93,7 +93,7 @@ namespace Prinovex.Model
         /// </summary>
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge updateDiffImageImageDiffManager(
-                                    IntPtr obj,
+                                    IntPtr manager,
                                     string prev_path,
                                     string post_path,
                                     [In] ColorInfo color,
@@ -130,7 +130,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge updateDiffImageWithAutoScalingPerspectiveImageDiffManager(
-                                    IntPtr obj,
+                                    IntPtr manager,
                                     string prev_path,
                                     string post_path,
                                     [In] ColorInfo color,
@@ -174,7 +174,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge updateDiffImageWithAutoScalingLinearImageDiffManager(
-            IntPtr obj,
+            IntPtr manager,
             string prev_path,
             string post_path,
             [In] IntPtr prev_point,
@@ -265,7 +265,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge updateDiffImageWithSubLayerPerspectiveImageDiffManager(
-                                    IntPtr obj,
+                                    IntPtr manager,
                                     string prev_path,
                                     string post_path,
                                     [In] ColorInfo color,
@@ -304,7 +304,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge UpdateDiffImageWithSubLayer2ImageDiffManager(
-                                    IntPtr obj,
+                                    IntPtr manager,
                                     string prev_path,
                                     string post_path,
                                     [In] ColorInfo color,
@@ -344,7 +344,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge updateDiffImageWithSubLayerPerspectiveUserImageDiffManager(
-                IntPtr obj,
+                IntPtr manager,
                 string prev_path,
                 string post_path,
                 [In]IntPtr rects,
@@ -418,7 +418,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge updateDiffImageWithSubLayer2UserImageDiffManager(
-                        IntPtr obj,
+                        IntPtr manager,
                         string prevPath,
                         string postPath,
                         [In]IntPtr rects,
@@ -491,7 +491,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern bool marshallTestImageDiffManager(
-                IntPtr obj, [In] IntPtr number, int size, [In] IntPtr r,
+                IntPtr manager, [In] IntPtr number, int size, [In] IntPtr r,
                     int r_size);
 
         public bool marshallTest([In] int[] number, [In] MRect r, MRect[] r_array)
@@ -553,7 +553,7 @@ namespace Prinovex.Model
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern ImageBridge diffWithTransform_ImageDiffEngine(
-                        IntPtr obj,
+                        IntPtr manager,
                         string prev_path,
                         string post_path,
                         [In] ColorInfo color,

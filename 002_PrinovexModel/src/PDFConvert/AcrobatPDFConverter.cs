@@ -27,7 +27,7 @@ namespace Prinovex.Model.PDFConvert
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
         static extern IntPtr createAcrobatPDFConverter();
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]
-        static extern void disposeAcrobatPDFConverter(IntPtr obj);
+        static extern void disposeAcrobatPDFConverter(IntPtr converter);
         /// <summary>
         /// bool results use default marshaling as a 4-byte Win32 BOOL. Strings are passed as ANSI
         /// because no CharSet is given.

@@ -24,7 +24,7 @@ namespace Prinovex.Model.PDFConvert
         private static extern IntPtr createGSPDFConverter();
 
         [DllImport("PrinovexEngineCore.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void disposeGSPDFConverter(IntPtr obj);
+        private static extern void disposeGSPDFConverter(IntPtr converter);
 
         [DllImport("PrinovexEngineCore.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern bool initializeGSPDFConverter(IntPtr converter, string pdf_path);

@@ -19,7 +19,7 @@ namespace Prinovex.Model.PDFConvert
         #region ネイティブメソッド
 
         [DllImport("PrinovexEngineCore.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void initializeTIFFConverter(IntPtr obj, string tiff_path);
+        private static extern void initializeTIFFConverter(IntPtr converter, string tiff_path);
 
         [DllImport("PrinovexEngineCore.dll", CallingConvention = CallingConvention.Cdecl)]
         private static extern void finalizeTIFFConverter(IntPtr converter);
