@@ -717,9 +717,7 @@ namespace Prinovex.Model
         {
             // The blend at the given opacity is returned as the native call produced it, with no
             // checks on the arguments.
-            ImageBridge res = opacityDiffImageDiffManager(NativeManager, prevPath, postPath, color, opacity);
-
-            return res;
+            return opacityDiffImageDiffManager(NativeManager, prevPath, postPath, color, opacity);
         }
 
         [DllImport("LanreToCore.dll", CallingConvention = CallingConvention.Cdecl)]

@@ -102,8 +102,7 @@ namespace Prinovex.Model
             // Null or any other boxed type gives false.
             if (obj is TransformInfo)
             {
-                var a = (TransformInfo)obj;
-                return Equals(a);
+                return Equals((TransformInfo)obj);
             }
             return false;
         }

@@ -130,8 +130,7 @@ namespace Prinovex.Model.PDFConvert
         #endregion
         public MSize getPageSize()
         {
-            var result = getPageSizeFromGSPDFConverter(NativeConverter);
-            return result;
+            return getPageSizeFromGSPDFConverter(NativeConverter);
         }
         public int getNumOfPages()
         {
