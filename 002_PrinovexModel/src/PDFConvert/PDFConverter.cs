@@ -438,7 +438,7 @@ namespace Prinovex.Model.PDFConvert
             }
         }
 
-        #region IPDFConverter members
+        #region MNIPDFConverter members
         static public void initializeEngine()
         {
         }
