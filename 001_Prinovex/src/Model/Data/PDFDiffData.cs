@@ -239,15 +239,15 @@ namespace Prinovex.Model.Data
         /// 画像のパスを取得
         /// </summary>
         /// <param name="index"></param>
-        /// <param name="dirr_path">差分フォルダ指定</param>
+        /// <param name="use_diff_dir">差分フォルダ指定</param>
         /// <returns></returns>
-        public string getImagePath(int index, bool dirr_path)
+        public string getImagePath(int index, bool use_diff_dir)
         {
             try
             {
                 string file_path_part = "";
                 string parent_dir;
-                if (dirr_path)
+                if (use_diff_dir)
                 {
                     parent_dir = DiffDirPath;
                 }
