@@ -62,32 +62,31 @@ namespace Prinovex.Model.Selector
             var nextX = to_cursor ? (now_pos.X) - this.margin : pre_left + distance.X;
             var nextY = to_cursor ? (now_pos.Y) - this.margin : pre_top + distance.Y;
 
-            // Offset of the page inside the canvas; this local shadows the margin field, which is
-            // why the field is read as this.margin below.
-            var margin = parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
+            // Offset of the page inside the canvas.
+            var page_offset = parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
 
 
             // Clamp each edge so the visible frame, excluding its margin, never leaves the page;
             // the far edges use View.Width and View.Height, so the frame must not be larger than
             // the page.
-            if (nextX + this.margin < margin.X)
+            if (nextX + this.margin < page_offset.X)
             {
-                nextX = margin.X - this.margin;
+                nextX = page_offset.X - this.margin;
             }
 
-            if (nextY + this.margin < margin.Y)
+            if (nextY + this.margin < page_offset.Y)
             {
-                nextY = margin.Y - this.margin;
+                nextY = page_offset.Y - this.margin;
             }
 
-            if (nextX - this.margin + View.Width > margin.X + parent.ActualWidth)
+            if (nextX - this.margin + View.Width > page_offset.X + parent.ActualWidth)
             {
-                nextX = margin.X + parent.ActualWidth - View.Width + this.margin;
+                nextX = page_offset.X + parent.ActualWidth - View.Width + this.margin;
             }
 
-            if (nextY - this.margin + View.Height > margin.Y + parent.ActualHeight)
+            if (nextY - this.margin + View.Height > page_offset.Y + parent.ActualHeight)
             {
-                nextY = margin.Y + parent.ActualHeight - View.Height + this.margin;
+                nextY = page_offset.Y + parent.ActualHeight - View.Height + this.margin;
             }
 
             Canvas.SetLeft(View, nextX);
@@ -131,13 +130,13 @@ namespace Prinovex.Model.Selector
         /// </summary>
         public virtual void followZoom()
         {
-            var margin = this.parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
+            var page_offset = this.parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
 
-            Canvas.SetLeft(View, ((MainViewModel.ViewboxWidth - margin.X * 2) * this.x1 - this.margin) + margin.X);
-            Canvas.SetTop(View, ((MainViewModel.ViewboxHeight - margin.Y * 2) * this.y1 - this.margin) + margin.Y);
+            Canvas.SetLeft(View, ((MainViewModel.ViewboxWidth - page_offset.X * 2) * this.x1 - this.margin) + page_offset.X);
+            Canvas.SetTop(View, ((MainViewModel.ViewboxHeight - page_offset.Y * 2) * this.y1 - this.margin) + page_offset.Y);
 
-            View.Width = (MainViewModel.ViewboxWidth - margin.X * 2) * (this.x2 - this.x1) + (this.margin * 2);
-            View.Height = (MainViewModel.ViewboxHeight - margin.Y * 2) * (this.y2 - this.y1) + (this.margin * 2);
+            View.Width = (MainViewModel.ViewboxWidth - page_offset.X * 2) * (this.x2 - this.x1) + (this.margin * 2);
+            View.Height = (MainViewModel.ViewboxHeight - page_offset.Y * 2) * (this.y2 - this.y1) + (this.margin * 2);
         }
 
         /// <summary>
@@ -147,12 +146,12 @@ namespace Prinovex.Model.Selector
         /// </summary>
         protected void setCoodinate()
         {
-            var margin = this.parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
+            var page_offset = this.parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
 
-            x1 = (Canvas.GetLeft(View) - margin.X + this.margin) / (MainViewModel.ViewboxWidth - margin.X * 2);
-            y1 = (Canvas.GetTop(View) - margin.Y + this.margin) / (MainViewModel.ViewboxHeight - margin.Y * 2);
-            x2 = x1 + (View.Width - this.margin * 2) / (MainViewModel.ViewboxWidth - margin.X * 2);
-            y2 = y1 + (View.Height - this.margin * 2) / (MainViewModel.ViewboxHeight - margin.Y * 2);
+            x1 = (Canvas.GetLeft(View) - page_offset.X + this.margin) / (MainViewModel.ViewboxWidth - page_offset.X * 2);
+            y1 = (Canvas.GetTop(View) - page_offset.Y + this.margin) / (MainViewModel.ViewboxHeight - page_offset.Y * 2);
+            x2 = x1 + (View.Width - this.margin * 2) / (MainViewModel.ViewboxWidth - page_offset.X * 2);
+            y2 = y1 + (View.Height - this.margin * 2) / (MainViewModel.ViewboxHeight - page_offset.Y * 2);
 
             // Only the near edges are raised to 0 and the far edges lowered to 1; x2 below x1 is
             // not corrected.
