@@ -113,8 +113,7 @@ namespace Prinovex.Model.Data
 
         public void SetResizedPageSize(int width, int height, ROTATE.TYPE rotate)
         {
-            var size_ex = SizeEx.Create(width, height, rotate);
-            ResizedPageSize = size_ex;
+            ResizedPageSize = SizeEx.Create(width, height, rotate);
         }
 
         /// <summary>

@@ -227,12 +227,11 @@ namespace Prinovex.Model.Data
                 }
             }
             var filename = string.Format("{0}{1}.png", Index, postfix);
-            var data = new PDFOutputData
+            return new PDFOutputData
             {
                 OutputSize = OutputSize,
                 PagePath = Path.Combine(Core.Config.ConfigPath.ConfigDir, dir_path, filename)
             };
-            return data;
         }
 
         /// <summary>
