@@ -3,7 +3,7 @@ using System.Drawing;
 namespace Prinovex.Properties
 {
     /// <summary>
-    /// 画像リソース。スタンプ画像（P_01ts_50: 変更後のみ、P_03ts_50: 変更前のみ）は空白の仮画像
+    /// 画像リソース。スタンプ画像（P_01ts_50: 変更後のみ、P_03ts_50: 変更前のみ）は空白の画像
     /// </summary>
     internal static class Resources
     {
