@@ -128,8 +128,8 @@ namespace Prinovex.Frame.Support.Rect.Presenter
 				|| SelectedObject == View.RectArea;
 				bool isenter = SelectedObject == View.RectArea;
 				Vector pre_pos_move = now_pos - pre_pos;
-				var mvm = MainViewModel.ViewboxWidth;
-				var mvmh = MainViewModel.ViewboxHeight;
+				var viewbox_width = MainViewModel.ViewboxWidth;
+				var viewbox_height = MainViewModel.ViewboxHeight;
 				// The parent's top-left corner in canvas coordinates; the left and top edges are
 				// never placed beyond it.
 				Point parent_point = parent.TranslatePoint(new Point(0, 0), (Canvas)View.Parent);
@@ -163,9 +163,9 @@ namespace Prinovex.Frame.Support.Rect.Presenter
 						double rightw = isenter ? View.Width :
 							move_right ? now_pos.X - pre_left + margin :
 							pre_width - now_pos.X + pre_left + margin;
-						if (move_right && rightw + Canvas.GetLeft(View) > mvm)
+						if (move_right && rightw + Canvas.GetLeft(View) > viewbox_width)
 						{
-							rightw = mvm - Canvas.GetLeft(View);
+							rightw = viewbox_width - Canvas.GetLeft(View);
 						}
 						View.Width = rightw < min_width ? min_width : rightw;
 					}
@@ -195,9 +195,9 @@ namespace Prinovex.Frame.Support.Rect.Presenter
 						double bottomh = isenter ? View.Height :
 							move_bottom ? now_pos.Y - pre_top + margin :
 							pre_height - now_pos.Y + pre_top + margin;
-						if (move_bottom && bottomh + Canvas.GetTop(View) > mvmh)
+						if (move_bottom && bottomh + Canvas.GetTop(View) > viewbox_height)
 						{
-							bottomh = mvmh - Canvas.GetTop(View);
+							bottomh = viewbox_height - Canvas.GetTop(View);
 						}
 						View.Height = bottomh < min_width ? min_width : bottomh;
 
