@@ -21,20 +21,20 @@ namespace Prinovex.Frame.Support.ThreePoint.Presenter
         /// </summary>
         public static CreatePointPresenter create(System.Windows.Point pos, Canvas canv, MainViewModel mvm, int number, FrameworkElement parent)
         {
-            var pre = CreatePresenterHelper.create<CreatePoint, CreatePointViewModel, CreatePointPresenter>();
-            canv.Children.Add(pre.getView());
+            var pres = CreatePresenterHelper.create<CreatePoint, CreatePointViewModel, CreatePointPresenter>();
+            canv.Children.Add(pres.getView());
 
-            pre.ViewModel.PointNumber = number;
-            pre.parent = parent;
-            pre.MainViewModel = mvm;
+            pres.ViewModel.PointNumber = number;
+            pres.parent = parent;
+            pres.MainViewModel = mvm;
 
             // Position is set, then stored as the previous drag point, then committed to the
             // coordinates; setCoodinate relies on the position set by move.
-            pre.move(pos, true);
-            pre.setPreData(pos);
-            pre.setCoodinate();
+            pres.move(pos, true);
+            pres.setPreData(pos);
+            pres.setCoodinate();
 
-            return pre;
+            return pres;
         }
         public CreatePoint getView()
         {
