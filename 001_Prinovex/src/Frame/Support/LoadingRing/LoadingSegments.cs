@@ -42,7 +42,6 @@ namespace Prinovex.Frame.Support.LoadingRing
 		}
 		protected override void updateAnimation()
 		{
-			var ch_num = _canvas.Children.Count;
 			if (_loading)
 			{
 				if (_anime_storyboard != null) { _anime_storyboard.Stop(); }

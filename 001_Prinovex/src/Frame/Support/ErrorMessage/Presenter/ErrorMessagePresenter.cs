@@ -103,11 +103,10 @@ namespace Prinovex.Frame.Support.ErrorMessage.Presenter
             // text, and TargetSite is null-guarded with ?., so a missing method prints as "[  ]".
             sb.AppendLine(e.Source + " : " + e.Message + " [ " + e.TargetSite?.ToString() + " ]");
             sb.AppendLine(e.StackTrace);
-            string mess = $"{sb}";
             if (pres == null)
             {
                 // A null support code is shown as an empty string.
-                pres = create(support_code??"", mess, topmost);
+                pres = create(support_code??"", sb.ToString(), topmost);
                 pres.FinishFunc = new Action(() =>
                 {
                     confirm_finish = true;

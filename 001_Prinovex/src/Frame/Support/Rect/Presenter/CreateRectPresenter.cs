@@ -127,7 +127,6 @@ namespace Prinovex.Frame.Support.Rect.Presenter
 				bool move_bottom = SelectedObject == View.SWButton || SelectedObject == View.SButton || SelectedObject == View.SEButton
 				|| SelectedObject == View.RectArea;
 				bool isenter = SelectedObject == View.RectArea;
-				Vector pre_pos_move = now_pos - pre_pos;
 				var viewbox_width = MainViewModel.ViewboxWidth;
 				var viewbox_height = MainViewModel.ViewboxHeight;
 				// The parent's top-left corner in canvas coordinates; the left and top edges are
