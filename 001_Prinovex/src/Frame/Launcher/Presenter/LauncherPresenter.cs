@@ -50,7 +50,7 @@ namespace Prinovex.Frame.Launcher.Presenter
 
         /// <summary>
         /// Order matters: setupEvent wires the Loaded handler before the window is shown, and
-        /// setupCommand must run before MainView is added at line 65.
+        /// setupCommand must run before MainView is added to menu_area.
         /// </summary>
         public override async void initialize()
         {
