@@ -23,7 +23,7 @@ namespace Prinovex.Frame.Dialog.Auth.ViewModel
 
 		private string _version_info = "";
 		private string _version_transmission_text = "";
-		private string _license = "";
+		private string _copyright = "";
 		private string _gs_version = "";
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Prinovex.Frame.Dialog.Auth.ViewModel
 			{
 				System.Version ver = Assembly.GetExecutingAssembly().GetName().Version;
 				_version_info = string.Format($"Ver. {ver.Major}.{ver.Minor}.{ver.Build}.{ver.Revision}");
-				_license = "© 2019 vendor.example";
+				_copyright = "© 2019 vendor.example";
 
 			}
 			catch (Exception ex)
@@ -114,12 +114,12 @@ namespace Prinovex.Frame.Dialog.Auth.ViewModel
                 RaisePropertyChanged();
             }
         }
-        public string License
+        public string Copyright
         {
-            get { return _license; }
+            get { return _copyright; }
             set {
-                if (_license == value) return;
-                _license = value;
+                if (_copyright == value) return;
+                _copyright = value;
                 RaisePropertyChanged();
             }
         }

@@ -10,7 +10,7 @@ namespace Prinovex.Frame.Dialog.Version.ViewModel
     public class VersionViewModel : ViewModelBase
     {
         private string _ver = "";
-        private string _license = "";
+        private string _copyright = "";
 
         public VersionViewModel()
         {
@@ -23,7 +23,7 @@ namespace Prinovex.Frame.Dialog.Version.ViewModel
                     version.Build,
                     version.Revision
                     );
-                _license = "©Prinovex.com";
+                _copyright = "©Prinovex.com";
             }
             catch (Exception e)
             {
@@ -56,15 +56,15 @@ namespace Prinovex.Frame.Dialog.Version.ViewModel
                 RaisePropertyChanged("Ver");
             }
         }
-        public string License
+        public string Copyright
         {
-            get { return _license; }
+            get { return _copyright; }
             set
             {
-                if (_license == value)
+                if (_copyright == value)
                     return;
-                _license = value;
-                RaisePropertyChanged("License");
+                _copyright = value;
+                RaisePropertyChanged("Copyright");
             }
         }
 
