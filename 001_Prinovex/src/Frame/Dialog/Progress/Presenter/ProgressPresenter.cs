@@ -384,25 +384,25 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
                         using (SolidBrush subrush = new SolidBrush((Color)cv.ConvertFromString(color_text)))
                         {
                             Bitmap stamp = stamp_status ? Properties.Resources.P_01ts_50 : Properties.Resources.P_03ts_50;
-                            float x_ratio = stamp.Width;
-                            float y_ratio = stamp.Height;
+                            float stamp_width = stamp.Width;
+                            float stamp_height = stamp.Height;
 
 
                             // select_dpi 1 or 2 enlarges the stamp for larger renders; any other
                             // value keeps its native size.
                             switch (select_dpi){
                                 case 1:
-                                    x_ratio *= 1.63f;
-                                    y_ratio *= 1.66f;
+                                    stamp_width *= 1.63f;
+                                    stamp_height *= 1.66f;
                                     break;
                                 case 2:
-                                    x_ratio *= 2.21f;
-                                    y_ratio *= 2.27f;
+                                    stamp_width *= 2.21f;
+                                    stamp_height *= 2.27f;
                                     break;
                             } 
                             // The stamp's right and bottom edges line up with the image edges.
-                            float x = (float)(bmp.Width - x_ratio);
-                            float y = (float)(bmp.Height - y_ratio);
+                            float x = (float)(bmp.Width - stamp_width);
+                            float y = (float)(bmp.Height - stamp_height);
 
                             // 半透明画像を描画する
                             ColorMatrix cmx = new ColorMatrix();
@@ -410,7 +410,7 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
                             ImageAttributes ia = new ImageAttributes();
                             ia.SetColorMatrix(cmx, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                            g.DrawImage(stamp, System.Drawing.Rectangle.Round(new RectangleF(x, y, x_ratio, y_ratio)), 0, 0, stamp.Width, stamp.Height, GraphicsUnit.Pixel, ia);
+                            g.DrawImage(stamp, System.Drawing.Rectangle.Round(new RectangleF(x, y, stamp_width, stamp_height)), 0, 0, stamp.Width, stamp.Height, GraphicsUnit.Pixel, ia);
 
                             bmp.Save(stamped_path, ImageFormat.Png);
 

@@ -164,12 +164,12 @@ namespace Prinovex.Frame.Dialog.ScalingSetting.ViewModel {
 
       //ダイアグラム選択
       SelectCommand
-        .Subscribe( description => {
+        .Subscribe( choice => {
           // OK becomes enabled on the first selection and is never disabled again, so a type has
           // always been chosen by the time OK is pressed.
           OKButtonEnabled.Value = true;
-          // An unknown description enables OK but keeps the previous text and type.
-          switch( description ) {
+          // An unknown choice enables OK but keeps the previous text and type.
+          switch( choice ) {
           case "AutoScaling": {
               // FindResource throws if the key is missing from the application resources.
               DescriptionText.Value = Application.Current.FindResource( "distortion_des" ).ToString();

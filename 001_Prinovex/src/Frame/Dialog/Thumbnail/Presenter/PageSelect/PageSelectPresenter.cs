@@ -31,14 +31,14 @@ namespace Prinovex.Frame.Dialog.Thumbnail.Presenter.PageSelect
         /// Page numbers arrive 1-based; initialIndex and prevIndex hold the same page 0-based, so
         /// setData(3, 10) stores index 2 and a maximum of 10.
         /// </summary>
-        public void setData(int i, int m)
+        public void setData(int page, int max_page)
         {
-            initialIndex = i - 1;
+            initialIndex = page - 1;
             prevIndex = initialIndex;
             // MaxPage is set before Page so that the page value is never checked against a stale
             // maximum.
-            ViewModel.MaxPage.Value = m;
-            ViewModel.Page.Value = i;
+            ViewModel.MaxPage.Value = max_page;
+            ViewModel.Page.Value = page;
         }
 
         private PageSelectPresenter(PageSelectWindow v, PageSelectViewModel vm) : base(v, vm)
