@@ -401,8 +401,8 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
                                     break;
                             } 
                             // The stamp's right and bottom edges line up with the image edges.
-                            float x = (float)(bmp.Width - stamp_width);
-                            float y = (float)(bmp.Height - stamp_height);
+                            float x = bmp.Width - stamp_width;
+                            float y = bmp.Height - stamp_height;
 
                             // 半透明画像を描画する
                             ColorMatrix cmx = new ColorMatrix();
