@@ -137,8 +137,7 @@ namespace Prinovex.Frame.Dialog.Auth.Presenter
                         }
                         // Reached only once the updater has started: every process named Prinovex
                         // is killed so that it can replace them.
-                        var mainmodule = Process.GetProcessesByName("Prinovex");
-                        foreach (Process proc in mainmodule)
+                        foreach (Process proc in Process.GetProcessesByName("Prinovex"))
                         {
                             proc.Kill();
                         }
@@ -207,8 +206,7 @@ namespace Prinovex.Frame.Dialog.Auth.Presenter
             ViewModel.SubCode = subcode;
 
             // GSVersion is the converter's version, not the application's.
-            string ver_gs = GSPDFConverter.getVersion();
-            ViewModel.GSVersion = ver_gs;
+            ViewModel.GSVersion = GSPDFConverter.getVersion();
 
             string version = await UserInfoManager.Instance.CheckAppVersion();
             Console.WriteLine("バージョン："+version);

@@ -56,8 +56,7 @@ namespace Prinovex.Frame.Dialog.Confirm.Presenter
 
             v.Topmost = topmost;
 
-            var vm = new ConfirmViewModel();
-            var pres = new ConfirmPresenter(v,vm);
+            var pres = new ConfirmPresenter(v, new ConfirmViewModel());
             pres.SetMainText(message, title);
 
             return pres;

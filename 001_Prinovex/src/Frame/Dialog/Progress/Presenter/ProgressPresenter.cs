@@ -38,8 +38,7 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
 
         public static ProgressPresenter create()
         {
-            ProgressPresenter ret = CreatePresenterHelper.create<ProgressView, ProgressViewModel, ProgressPresenter>(null, null, null);
-            return ret;
+            return CreatePresenterHelper.create<ProgressView, ProgressViewModel, ProgressPresenter>(null, null, null);
         }
 
         private ProgressPresenter(ProgressView v, ProgressViewModel vm) : base(v, vm)
@@ -354,8 +353,7 @@ namespace Prinovex.Frame.Dialog.Progress.Presenter
             catch (Exception e)
             {
                 Trace.WriteLine(e.Message);
-                MSize temp = new MSize();
-                size = temp;
+                size = new MSize();
             }
             return size;
         }

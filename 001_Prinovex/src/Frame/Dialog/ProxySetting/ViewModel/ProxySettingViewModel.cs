@@ -154,15 +154,13 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
                 if (!CheckInfo()) return;
                 this.saveProxyInfo(true);
 
-                DialogResult dialogResult = new DialogResult();
-                RequestClose?.Invoke(dialogResult);
+                RequestClose?.Invoke(new DialogResult());
             }).AddTo(Disposables);
 
             //キャンセルボタン押下
             this.RunCancelCommand.Subscribe(_ =>
             {
-                DialogResult dialogResult = new DialogResult();
-                RequestClose?.Invoke(dialogResult);
+                RequestClose?.Invoke(new DialogResult());
             }).AddTo(Disposables);
         }
 

@@ -156,9 +156,8 @@ namespace Prinovex.Frame.Dialog.ScalingSetting.ViewModel {
           // This sends the index 0 to 5, not the fractional threshold.
           parameters.Add( "match_par_value", DistortionMatchParcent.Value );
           parameters.Add( "save", true );
-          var result = new DialogResult( ButtonResult.OK, parameters );
           // If nothing has subscribed to RequestClose, the dialog stays open.
-          RequestClose?.Invoke( result );
+          RequestClose?.Invoke( new DialogResult( ButtonResult.OK, parameters ) );
         })
         .AddTo( Disposables );
 

@@ -96,13 +96,11 @@ namespace Prinovex.Frame.Dialog.Thumbnail.View
         }
         private void prevlistBox_SelectionChanged(object sender, EventArgs args)
         {
-            var selectIndex = PrevListBox.SelectedIndex;
-            MethodEx.execute(PrevListBox_SelectionChanged, selectIndex);
+            MethodEx.execute(PrevListBox_SelectionChanged, PrevListBox.SelectedIndex);
         }
         private void postlistBox_SelectionChanged(object sender, EventArgs args)
         {
-            var selectIndex = PostListBox.SelectedIndex;
-            MethodEx.execute(PostListBox_SelectionChanged, selectIndex);
+            MethodEx.execute(PostListBox_SelectionChanged, PostListBox.SelectedIndex);
         }
         private void checkStackPanel_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs args)
         {

@@ -226,8 +226,7 @@ namespace Prinovex.Frame.Dialog.Thumbnail.View
         {
             // The index is read from PrevListBox itself rather than from sender. It is -1 when
             // nothing is selected.
-            int selectedIndex = PrevListBox.SelectedIndex;
-            MethodEx.execute(PrevListBox_SelectionChanged, selectedIndex);
+            MethodEx.execute(PrevListBox_SelectionChanged, PrevListBox.SelectedIndex);
         }
 
         /// <summary>
@@ -238,8 +237,7 @@ namespace Prinovex.Frame.Dialog.Thumbnail.View
         private void postlistBox_SelectionChanged(object sender, EventArgs args)
         {
             // The index is read from PostListBox itself. It is -1 when nothing is selected.
-            int selectedIndex = PostListBox.SelectedIndex;
-            MethodEx.execute(PostListBox_SelectionChanged, selectedIndex);
+            MethodEx.execute(PostListBox_SelectionChanged, PostListBox.SelectedIndex);
         }
 
         /// <summary>

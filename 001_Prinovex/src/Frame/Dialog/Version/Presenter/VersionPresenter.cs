@@ -20,8 +20,7 @@ namespace Prinovex.Frame.Dialog.Version.Presenter
 
         public static VersionPresenter create()
         {
-            VersionPresenter ret = CreatePresenterHelper.create<VersionWindow, VersionViewModel, VersionPresenter>(null, null, null);
-            return ret;
+            return CreatePresenterHelper.create<VersionWindow, VersionViewModel, VersionPresenter>(null, null, null);
         }
 
         private VersionPresenter(VersionWindow v, VersionViewModel vm) : base(v, vm)

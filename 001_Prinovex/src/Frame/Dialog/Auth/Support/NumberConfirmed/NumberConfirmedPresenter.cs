@@ -24,9 +24,7 @@ namespace Prinovex.Frame.Dialog.Auth.Support.NumberConfirmed
             // A MaxCount of 0 means no limit, so a fixed text is shown instead of a number.
             if (UserInfoManager.Instance.UserData.MaxCount != 0)
             {
-                string sheets = UserInfoManager.Instance.UserData.MaxCount.ToString();
-                
-                ViewModel.AvailableSheets = sheets;
+                ViewModel.AvailableSheets = UserInfoManager.Instance.UserData.MaxCount.ToString();
             }
             else
             {
