@@ -51,9 +51,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using IIDialogService = Prism.Services.Dialogs.IDialogService;
-using IIModel = Prinovex.Model;
-using IWin32 = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
@@ -73,7 +71,7 @@ namespace Prinovex.Frame.Main.Presenter
         private int SelectedDpi;
 
         private IEventAggregator EventAggregator { get; }
-        private IIDialogService DialogService { get; }
+        private IDialogService DialogService { get; }
 
         private DialogPresenter DialogPresenter { get; set; }
         private MainThumbnailPresenter MainThumbnailPresenter { get; set; }
@@ -318,7 +316,7 @@ namespace Prinovex.Frame.Main.Presenter
         private string _prinovex_filename = "";
 
         private MainLoading ML;
-        public MainPresenter(MainWindow v, MainViewModel vm, IEventAggregator eventAggregator, IIDialogService dialogService) : base(v, vm)
+        public MainPresenter(MainWindow v, MainViewModel vm, IEventAggregator eventAggregator, IDialogService dialogService) : base(v, vm)
         {
             this.EventAggregator = eventAggregator;
             this.DialogService = dialogService;
@@ -518,7 +516,7 @@ namespace Prinovex.Frame.Main.Presenter
             if (attach_cursor)
             {
                 var point = View.MainImage.PointToScreen(new Point(pos_x, pos_y));
-                IWin32.Cursor.Position = new System.Drawing.Point((int)point.X, (int)point.Y);
+                WinForms.Cursor.Position = new System.Drawing.Point((int)point.X, (int)point.Y);
             }
 
 
@@ -572,8 +570,8 @@ namespace Prinovex.Frame.Main.Presenter
                 return;
             }
 
-            var view_height = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
-            var view_width = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
+            var view_height = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
+            var view_width = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
             var image_height = -1.0;
             var image_width = -1.0;
             if (ViewModel.ImageSource.Value != null)
@@ -585,7 +583,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 if (view_height > view_width)
                 {
-                    var view_height_temp = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
+                    var view_height_temp = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
                     var scaled_width = view_width;
                     var scaled_height = scaled_width * image_height / image_width;
                     if (view_height_temp > scaled_height)
@@ -601,7 +599,7 @@ namespace Prinovex.Frame.Main.Presenter
                 }
                 else
                 {
-                    var view_width_temp = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
+                    var view_width_temp = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
                     var scaled_height = view_height;
                     var scaled_width = scaled_height * image_width / image_height;
                     if (view_width_temp > scaled_width)
@@ -620,7 +618,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 if (view_height > view_width)
                 {
-                    var view_width_temp = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
+                    var view_width_temp = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
                     var scaled_height = view_height;
                     var scaled_width = scaled_height * image_width / image_height;
                     if (view_width_temp > scaled_width)
@@ -636,9 +634,9 @@ namespace Prinovex.Frame.Main.Presenter
                 }
                 else
                 {
-                    var view_height_temp = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
+                    var view_height_temp = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
                     var view_width_temp = View.MainScrollViewer.ActualWidth;
-                    var zero_width = new IWin32.VScrollBar().Width;
+                    var zero_width = new WinForms.VScrollBar().Width;
                     var scaled_width = view_width;
                     var scaled_height = scaled_width * image_height / image_width;
                     if (view_height_temp > scaled_height)
@@ -1101,7 +1099,7 @@ namespace Prinovex.Frame.Main.Presenter
                     {
                         var path = PDFManager.Instance.PDFDiffData.getImagePath(NowThumbnailIndex, true);
                         var source = ImageControlEx.getImageSource(backup_path) as BitmapSource;
-                        var sourceSizeAfterWorking = new IIModel.MSize { Width = View.DiffTool.ScaleEditor.HorizontalOrgPixel, Height = View.DiffTool.ScaleEditor.VerticalOrgPixel };
+                        var sourceSizeAfterWorking = new MSize { Width = View.DiffTool.ScaleEditor.HorizontalOrgPixel, Height = View.DiffTool.ScaleEditor.VerticalOrgPixel };
                         this.EventAggregator.GetEvent<OrderUpdatePageInfo>().Publish((source, sourceSizeAfterWorking, NowThumbnailIndex, false));
                         // The current diff image is removed before the backup takes its name,
                         // because File.Move fails if the target exists.
@@ -1413,7 +1411,7 @@ namespace Prinovex.Frame.Main.Presenter
         /// Runs the diff engine off the UI thread. Exceptions become a tuple of default values, so
         /// callers receive a null image and a default size.
         /// </summary>
-        private async Task<Tuple<ImageBridge, IIModel.MSize>> updateImageAsync(string prev_path, string post_path, TransformInfo transform, bool gray_scale, bool force_image_load, bool use_sublayer, bool new_ver_sublayer, double match_par)
+        private async Task<Tuple<ImageBridge, MSize>> updateImageAsync(string prev_path, string post_path, TransformInfo transform, bool gray_scale, bool force_image_load, bool use_sublayer, bool new_ver_sublayer, double match_par)
         {
             try
             {
@@ -1421,7 +1419,7 @@ namespace Prinovex.Frame.Main.Presenter
                 {
                     return await Task.Run(() =>
                     {
-                        IIModel.MSize diff_size = default(IIModel.MSize);
+                        MSize diff_size = default(MSize);
                         return Tuple.Create(
                             ImageDiffManager.Instance.UpdateDiffImageWithAutoScalingPerspective(
                                 prev_path, post_path,
@@ -1439,7 +1437,7 @@ namespace Prinovex.Frame.Main.Presenter
                 {
                     return await Task.Run(() =>
                     {
-                        IIModel.MSize diff_size = default(IIModel.MSize);
+                        MSize diff_size = default(MSize);
 
                         if (new_ver_sublayer)
                         {
@@ -1474,7 +1472,7 @@ namespace Prinovex.Frame.Main.Presenter
             catch (Exception e)
             {
                 Console.WriteLine(e.Message ?? "");
-                return Tuple.Create(default(ImageBridge), default(IIModel.MSize));
+                return Tuple.Create(default(ImageBridge), default(MSize));
             }
         }
 
@@ -1662,7 +1660,7 @@ namespace Prinovex.Frame.Main.Presenter
         {
             if (WindowRect == null & full && View.ResizeMode == ResizeMode.CanResize)
             {
-                var workingArea = IWin32.Screen.PrimaryScreen.WorkingArea;
+                var workingArea = WinForms.Screen.PrimaryScreen.WorkingArea;
 
                 WindowRect = new double[4];
                 WindowRect[0] = View.Left;
@@ -2255,11 +2253,11 @@ namespace Prinovex.Frame.Main.Presenter
         /// <summary>
         /// 自動補正(3頂点)
         /// </summary>
-        private async Task<Tuple<ImageBridge, IIModel.MSize>> updateImageLinearAsync(string prev_path, string post_path, PointD[] prev_point, PointD[] post_point, TransformInfo transform, DiffInfo diff, bool gray_scale, bool force_image_load)
+        private async Task<Tuple<ImageBridge, MSize>> updateImageLinearAsync(string prev_path, string post_path, PointD[] prev_point, PointD[] post_point, TransformInfo transform, DiffInfo diff, bool gray_scale, bool force_image_load)
         {
             return await Task.Run(() =>
             {
-                IIModel.MSize diff_size = default(IIModel.MSize);
+                MSize diff_size = default(MSize);
                 return Tuple.Create(
                     ImageDiffManager.Instance.UpdateDiffImageWithAutoScalingLinear(
                         prev_path, post_path,
@@ -2614,11 +2612,11 @@ namespace Prinovex.Frame.Main.Presenter
         /// <summary>
         /// 補正矩形サブレイヤー(UIでの座標補正あり、補助線） ※デフォルト
         /// </summary>
-        private async Task<Tuple<ImageBridge, IIModel.MSize>> updateImageWithSubLayerAsync(string prev_path, string post_path, MRect[] rects, TransformInfo transform, bool gray_scale, bool force_image_load)
+        private async Task<Tuple<ImageBridge, MSize>> updateImageWithSubLayerAsync(string prev_path, string post_path, MRect[] rects, TransformInfo transform, bool gray_scale, bool force_image_load)
         {
             return await Task.Run(() =>
             {
-                IIModel.MSize diff_size = default(IIModel.MSize);
+                MSize diff_size = default(MSize);
                 Trace.WriteLine($"IsNewVerRecting: {IsNewVerRecting}");
                 // newverへの切り替え
                 if (IsNewVerRecting)
@@ -2748,7 +2746,7 @@ namespace Prinovex.Frame.Main.Presenter
                 {
                     return;
                 }
-                var saveFileDialog = new IWin32.SaveFileDialog();
+                var saveFileDialog = new WinForms.SaveFileDialog();
                 saveFileDialog.FilterIndex = 1;
                 saveFileDialog.FileName = "log";
                 if (saveFileDialog.ShowDialog() != DialogResult.OK) { return; }
@@ -3069,8 +3067,8 @@ namespace Prinovex.Frame.Main.Presenter
         {
             View.Loaded += (s, e) =>
             {
-                ViewModel.ViewboxWidth = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
-                ViewModel.ViewboxHeight = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
+                ViewModel.ViewboxWidth = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
+                ViewModel.ViewboxHeight = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
                 View.DisplayTool.LoupeComboBox.SelectedIndex = 0;
 
                 View.DisplayTool.MisalignmentCorrectionLevelComboBox.SelectedIndex = 0;
@@ -3243,7 +3241,7 @@ namespace Prinovex.Frame.Main.Presenter
             View.Loaded += (s, e) =>
             {
                 var helper = new WindowInteropHelper(View);
-                var screen = IWin32.Screen.FromHandle(helper.Handle);
+                var screen = WinForms.Screen.FromHandle(helper.Handle);
 
                 if (screen.WorkingArea.Width < View.MinWidth)
                 {
@@ -3409,7 +3407,7 @@ namespace Prinovex.Frame.Main.Presenter
 
             if (StringEx.empty(path))
             {
-                IWin32.OpenFileDialog dlg = new IWin32.OpenFileDialog()
+                WinForms.OpenFileDialog dlg = new WinForms.OpenFileDialog()
                 {
                     Title = (string)Application.Current.FindResource("select_file1"),
                     Filter = (string)Application.Current.FindResource("select_miidelfile"),
