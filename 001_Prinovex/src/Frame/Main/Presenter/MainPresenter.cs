@@ -297,7 +297,7 @@ namespace Prinovex.Frame.Main.Presenter
                 ViewModel.IsRecting = value;
             }
         }
-        public bool Create { get; private set; } = false;
+        public bool IsCreatingRect { get; private set; } = false;
         private CreateRectPresenter selected_rect = null;
         private bool _is_recting = false;
 
@@ -315,7 +315,7 @@ namespace Prinovex.Frame.Main.Presenter
         };
         private string _prinovex_filename = "";
 
-        private MainLoading ML;
+        private MainLoading _main_loading;
         public MainPresenter(MainWindow v, MainViewModel vm, IEventAggregator eventAggregator, IDialogService dialogService) : base(v, vm)
         {
             this.EventAggregator = eventAggregator;
@@ -379,13 +379,13 @@ namespace Prinovex.Frame.Main.Presenter
                                     var message = item.Item2;
                                     if (res)
                                     {
-                                        ML = new MainLoading(ViewModel, (string)Application.Current.FindResource(message));
+                                        _main_loading = new MainLoading(ViewModel, (string)Application.Current.FindResource(message));
                                         Trace.WriteLine("プログレス_表示");
                                     }
-                                    else if (ML != null)
+                                    else if (_main_loading != null)
                                     {
-                                        ML.Dispose();
-                                        ML = null;
+                                        _main_loading.Dispose();
+                                        _main_loading = null;
                                         Trace.WriteLine("プログレス_非表示");
                                     }
                                 }).AddTo(Disposables);
@@ -997,8 +997,8 @@ namespace Prinovex.Frame.Main.Presenter
             PDFConverter converter = new PDFConverter();
             converter.OnCreatedPDF = created_callback;
             var pdf_outputdata = pdf.getOutputPDFData();
-            var appstopper_logo_stream = Application.GetResourceStream(new Uri(@"Resources/v5/PRINOVEX5_Logo2_20.png", UriKind.Relative)).Stream;
-            bool res = await converter.asyncConvertImage2PDF(save_path, pdf_outputdata, System.Drawing.Image.FromStream(appstopper_logo_stream), index);
+            var logo_stream = Application.GetResourceStream(new Uri(@"Resources/v5/PRINOVEX5_Logo2_20.png", UriKind.Relative)).Stream;
+            bool res = await converter.asyncConvertImage2PDF(save_path, pdf_outputdata, System.Drawing.Image.FromStream(logo_stream), index);
             return res;
         }
         private async Task runSaveImage2TIFF(string save_path)
@@ -1335,8 +1335,8 @@ namespace Prinovex.Frame.Main.Presenter
 
                 TransformInfo transform = this.CurrentPageInfo.Transform.clone();
 
-                var temp = await this.updateImageAsync(prev_path, post_path, transform, enabled_gray_scale, false, use_sublayer, new_ver_sublayer, match_par);
-                var image = temp.Item1;
+                var result = await this.updateImageAsync(prev_path, post_path, transform, enabled_gray_scale, false, use_sublayer, new_ver_sublayer, match_par);
+                var image = result.Item1;
                 // The engine failed (an empty image): the page keeps its image and is not marked
                 // auto scaled.
                 if (!image.valid())
@@ -1345,7 +1345,7 @@ namespace Prinovex.Frame.Main.Presenter
                     this.CurrentPageInfo.IsAutoScaled = false;
                     return false;
                 }
-                var diff_size = temp.Item2.clone();
+                var diff_size = result.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;
 
@@ -1489,7 +1489,7 @@ namespace Prinovex.Frame.Main.Presenter
         /// Variant that rewrites only the thumbnail and not the page's diff image. It does not
         /// check for null diff data or a null image.
         /// </summary>
-        private bool SaveDiffImage(int index, bool current = true, BitmapSource source = null)
+        private bool saveThumbnailImage(int index, bool current = true, BitmapSource source = null)
         {
             Trace.WriteLine("通過_2");
             PDFDiffData data = PDFManager.Instance.PDFDiffData;
@@ -2063,9 +2063,9 @@ namespace Prinovex.Frame.Main.Presenter
 
                 TransformInfo transform = this.CurrentPageInfo.Transform.clone();
 
-                var temp = await this.updateImageLinearAsync(prev_path, post_path, prev_point, post_point, transform, this.DiffInfo, enabled_gray_scale, true);
-                var image = temp.Item1;
-                var diff_size = temp.Item2.clone();
+                var result = await this.updateImageLinearAsync(prev_path, post_path, prev_point, post_point, transform, this.DiffInfo, enabled_gray_scale, true);
+                var image = result.Item1;
+                var diff_size = result.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;
 
@@ -2107,9 +2107,9 @@ namespace Prinovex.Frame.Main.Presenter
 
             // X,Y座標カーソル移動量補正
             // この処理を加えることでカーソル移動中に虫眼鏡位置がずれなくなる
-            var diffY = this.View.MainImage.ActualWidth / this.ViewModel.ImageSource.Value.PixelWidth;
-            var afterX = current_point.X * this.ViewModel.ViewboxWidth + diffY * x;
-            var afterY = current_point.Y * this.ViewModel.ViewboxHeight + diffY * y;
+            var pixel_step = this.View.MainImage.ActualWidth / this.ViewModel.ImageSource.Value.PixelWidth;
+            var afterX = current_point.X * this.ViewModel.ViewboxWidth + pixel_step * x;
+            var afterY = current_point.Y * this.ViewModel.ViewboxHeight + pixel_step * y;
 
             this.updateMagnifyPoint(new Point(afterX, afterY), false);
             this.SelectedPoint.move(new Point(afterX, afterY), true);
@@ -2344,7 +2344,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 ExecuteHandler = (p) =>
                 {
-                    this.Create = true;
+                    this.IsCreatingRect = true;
                     View.RectCanvas.Cursor = System.Windows.Input.Cursors.Cross;
                     this.SelectedRect = null;
                     foreach (var r in rects)
@@ -2441,7 +2441,7 @@ namespace Prinovex.Frame.Main.Presenter
         private void setCanvasMouseDown(object sender, System.Windows.Input.MouseEventArgs e)
         {
             pre_pos = e.GetPosition(View.RectCanvas);
-            if (this.Create)
+            if (this.IsCreatingRect)
             {
                 var r = this.createRect(e.GetPosition(View.RectCanvas));
                 this.SelectedRect = r;
@@ -2469,9 +2469,9 @@ namespace Prinovex.Frame.Main.Presenter
             if (this.SelectedRect != null)
                 this.SelectedRect.removeSelect();
 
-            if (this.Create)
+            if (this.IsCreatingRect)
             {
-                this.Create = false;
+                this.IsCreatingRect = false;
                 System.Windows.Input.Mouse.SetCursor(Cursors.No);
                 View.RectCanvas.Cursor = System.Windows.Input.Cursors.Arrow;
             }
@@ -2479,7 +2479,7 @@ namespace Prinovex.Frame.Main.Presenter
 
         private void setCanvasMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (this.Create && this.selected_rect != null)
+            if (this.IsCreatingRect && this.selected_rect != null)
                 this.selected_rect.setSize(pre_pos, e.GetPosition(View.RectCanvas));
         }
 
@@ -2489,12 +2489,12 @@ namespace Prinovex.Frame.Main.Presenter
         /// </summary>
         private void setCanvasMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (this.Create && this.selected_rect != null)
+            if (this.IsCreatingRect && this.selected_rect != null)
                 this.selected_rect.setSize(pre_pos, e.GetPosition(View.RectCanvas));
 
-            if (this.Create)
+            if (this.IsCreatingRect)
             {
-                this.Create = false;
+                this.IsCreatingRect = false;
                 System.Windows.Input.Mouse.SetCursor(Cursors.No);
                 View.RectCanvas.Cursor = System.Windows.Input.Cursors.Arrow;
             }
@@ -2591,9 +2591,9 @@ namespace Prinovex.Frame.Main.Presenter
 
                 TransformInfo transform = this.CurrentPageInfo.Transform.clone();
 
-                var temp = await this.updateImageWithSubLayerAsync(prev_path, post_path, rects, transform, enabled_gray_scale, true);
-                var image = temp.Item1;
-                var diff_size = temp.Item2.clone();
+                var result = await this.updateImageWithSubLayerAsync(prev_path, post_path, rects, transform, enabled_gray_scale, true);
+                var image = result.Item1;
+                var diff_size = result.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;
 
@@ -3154,9 +3154,9 @@ namespace Prinovex.Frame.Main.Presenter
                 if (!this.ViewModel.IsRecting) await this.offerTranslate((ctrl) ? 10 : 1, 0);
             };
 
-            View.MainScrollViewer_MouseMove += (image_point, mag_point) =>
+            View.MainScrollViewer_MouseMove += (viewer_point, mag_point) =>
             {
-                this.updateImagePoint(image_point);
+                this.updateImagePoint(viewer_point);
                 if (this.show_magnifier_task_count == 0)
                     this.updateMagnifyPoint(mag_point, this.ViewModel.MagnifierPointVisibility == Visibility.Visible);
             };
