@@ -906,8 +906,8 @@ namespace Prinovex.Frame.Main.View
             this.BoundingRect.ToPointCollection(this.EditCanvas, this.MainImage) };
 
                 //Rect作成用の矩形を先に踏襲していた中から探して削除する
-                Rectangle _tmp = this.EditCanvas.Children.OfType<Rectangle>().FirstOrDefault(el => el.Name == "tmp");
-                this.EditCanvas.Children.Remove(_tmp);//Rect用の矩形オブジェクトの消滅
+                Rectangle _drag_rect = this.EditCanvas.Children.OfType<Rectangle>().FirstOrDefault(el => el.Name == "tmp");
+                this.EditCanvas.Children.Remove(_drag_rect);//Rect用の矩形オブジェクトの消滅
 
                 //普通にクリックしただけだったら無意味なので何もせず終了
                 if (BoundingRect.Height < 15d && BoundingRect.Width < 15d)
@@ -2393,8 +2393,8 @@ namespace Prinovex.Frame.Main.View
 
             List<Layer> g_layer = new List<Layer>();
             List<Point> g_positions = new List<Point>();
-            Layer[] layers_tmp = new Layer[1];
-            Point[] positions_tmp = new Point[1];
+            Layer[] focus_layers = new Layer[1];
+            Point[] focus_positions = new Point[1];
 
             for (int i = 0; i < _size; i++)
             {
@@ -2408,8 +2408,8 @@ namespace Prinovex.Frame.Main.View
                     }
                     else
                     {
-                        layers_tmp[0] = CutImageInfoList[i].layer;
-                        positions_tmp[0] = CutImageInfoList[i].Position;
+                        focus_layers[0] = CutImageInfoList[i].layer;
+                        focus_positions[0] = CutImageInfoList[i].Position;
                         Trace.WriteLine("DebugB");
                     }
                 }
@@ -2480,7 +2480,7 @@ namespace Prinovex.Frame.Main.View
                 return (moved_image, moved_image,_points_array);
             }
 
-            (ImageBridge, PointD[]) _source_info_mats_unmoved = await CreateStoredImageAsync(_path, layers_tmp, positions_tmp, fit);
+            (ImageBridge, PointD[]) _source_info_mats_unmoved = await CreateStoredImageAsync(_path, focus_layers, focus_positions, fit);
             // Second build stamps the focused piece onto prevMoved. Its points are returned, so
             // Item3[0] is the point reported for the focused piece.
             ImageBridge _stored_image_mat_unmoved = _source_info_mats_unmoved.Item1;
@@ -2548,7 +2548,7 @@ namespace Prinovex.Frame.Main.View
 
         private ImageBridge DefaultDiffImageCreater(string prevPath, string postPath)
         {
-            MSize _tmp = new MSize();
+            MSize _diff_size = new MSize();
 
             bool _grayScale = PDFManager.Instance.PDFDiffData.GrayScale;
 
@@ -2561,7 +2561,7 @@ namespace Prinovex.Frame.Main.View
                 Cover_level = 1
             };
 
-            // The size written back through _tmp is not used.
+            // The size written back through _diff_size is not used.
             return ImageDiffManager.Instance.UpdateDiffImage(
                 prevPath,
                 postPath,
@@ -2570,7 +2570,7 @@ namespace Prinovex.Frame.Main.View
                 _diffInfo,
                 _grayScale,
                 true,
-                ref _tmp
+                ref _diff_size
                 );
         }
         /// <summary>

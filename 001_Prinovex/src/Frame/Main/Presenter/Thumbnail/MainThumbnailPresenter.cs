@@ -159,10 +159,10 @@ namespace Prinovex.Frame.Main.Presenter.Thumbnail
         /// <summary>
         /// サムネイルリストをセットする
         /// </summary>
-        /// <param name="L">サムネイルリスト</param>
-        public void SetThubnailImages(ObservableCollection<ThumbnailModel> L)
+        /// <param name="thumbnails">サムネイルリスト</param>
+        public void SetThubnailImages(ObservableCollection<ThumbnailModel> thumbnails)
         {
-            ViewModel.ThumbnailList = L;
+            ViewModel.ThumbnailList = thumbnails;
         }
 
         public void SetThumbnailSelected(int index)

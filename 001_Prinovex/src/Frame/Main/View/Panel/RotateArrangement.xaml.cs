@@ -172,17 +172,17 @@ namespace Prinovex.Frame.Main.View.Panel
 			{
 				return;
 			}
-			var newDegree = 0.0;
+			var rate = 0.0;
 			// Entries whose content is not a numeric string leave the current step sizes
 			// unchanged.
-			if (!double.TryParse((string)comboBoxItem.Content, out newDegree))
+			if (!double.TryParse((string)comboBoxItem.Content, out rate))
 			{
 				return;
 			}
 
-			Level1RateOfChange = newDegree;
+			Level1RateOfChange = rate;
 			// The large step is always ten times the chosen increment, e.g. 5 gives 50.
-			Level2RateOfChange = newDegree * 10;
+			Level2RateOfChange = rate * 10;
 		}
 		#endregion
 	}
