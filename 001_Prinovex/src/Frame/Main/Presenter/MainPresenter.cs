@@ -635,8 +635,6 @@ namespace Prinovex.Frame.Main.Presenter
                 else
                 {
                     var view_height_temp = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
-                    var view_width_temp = View.MainScrollViewer.ActualWidth;
-                    var zero_width = new WinForms.VScrollBar().Width;
                     var scaled_width = view_width;
                     var scaled_height = scaled_width * image_height / image_width;
                     if (view_height_temp > scaled_height)
@@ -998,8 +996,7 @@ namespace Prinovex.Frame.Main.Presenter
             converter.OnCreatedPDF = created_callback;
             var pdf_outputdata = pdf.getOutputPDFData();
             var logo_stream = Application.GetResourceStream(new Uri(@"Resources/v5/PRINOVEX5_Logo2_20.png", UriKind.Relative)).Stream;
-            bool res = await converter.asyncConvertImage2PDF(save_path, pdf_outputdata, System.Drawing.Image.FromStream(logo_stream), index);
-            return res;
+            return await converter.asyncConvertImage2PDF(save_path, pdf_outputdata, System.Drawing.Image.FromStream(logo_stream), index);
         }
         private async Task runSaveImage2TIFF(string save_path)
         {
@@ -1016,8 +1013,7 @@ namespace Prinovex.Frame.Main.Presenter
             TIFFConverter tiffConverter = new TIFFConverter(save_path);
             string diffDirPath = pdf.getDiffDirFullPath();
             int pageCount = pdf.DiffPageCount; //ページ合計数
-            bool res = await tiffConverter.asyncConvertImage2TIFF(save_path, diffDirPath, pageCount);
-            return res;
+            return await tiffConverter.asyncConvertImage2TIFF(save_path, diffDirPath, pageCount);
         }
 
         /// <summary>
@@ -2534,11 +2530,8 @@ namespace Prinovex.Frame.Main.Presenter
                 this.ViewModel.ZoomImageVisibility = Visibility.Visible;
                 var point_collection = new PointCollection();
 
-                var _s = (System.Windows.Shapes.Rectangle)s;
-
                 View.RectLine.Visibility = Visibility.Visible;
                 View.UpdateLayout();
-                var PointRect = rect.getView();
                 
                 View.RectLine.Points = point_collection;
             };

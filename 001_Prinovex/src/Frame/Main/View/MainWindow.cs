@@ -1889,13 +1889,11 @@ namespace Prinovex.Frame.Main.View
             // Runs on a thread pool thread. The result can be checked with valid().
             return await Task.Run(() =>
             {
-                ImageBridge _diff_image = ImageDiffManager.Instance.OpacityDiffImage(
+                return ImageDiffManager.Instance.OpacityDiffImage(
                    prev_path,
                    post_path,
                    UserInfoManager.Instance.ColorForEngine,
                    opacity);
-
-                return _diff_image;
             });
         }
 
