@@ -1137,7 +1137,7 @@ namespace Prinovex.Frame.Main.Presenter
         {
             if (this.CurrentPageInfo == null) { return; }
             var info = this.DiffInfo.clone();
-            info.Use_bulur = BlurManagement.Value ? true : false;
+            info.Use_bulur = BlurManagement.Value;
             info.Cover_level = View.DisplayTool.MisalignmentCorrectionLevelComboBox.SelectedIndex;
             this.DiffInfo = info.clone();
             this.CurrentPageInfo.CoverLevel = this.DiffInfo.Cover_level;
@@ -2116,7 +2116,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 this.ViewModel.ZoomImageVisibility = Visibility.Collapsed;
                 this.ViewModel.MagnifierPointVisibility = Visibility.Collapsed;
-                View.magnifierColor.Color = View.magnifierColor.Color = Color.FromRgb(17, 17, 17);
+                View.magnifierColor.Color = Color.FromRgb(17, 17, 17);
             }
             --this.show_magnifier_task_count;
         }

@@ -466,7 +466,7 @@ namespace Prinovex.Frame.Main.View
             // Deferred through the dispatcher, with the loading ring shown around it.
             this.Dispatcher.BeginInvoke(new Action(async () => {
                 EventAggregator.GetEvent<NotifyDisplayStateLoadingRingEvent>().Publish((true, "preparing_cut"));
-                bool is_rect = EditState == EditType.RECT ? true : false;
+                bool is_rect = EditState == EditType.RECT;
 
                 EditCancelButton.IsChecked = false;//モード切り替えしたから
                 EditMergeButton.IsEnabled = false;//切り取り始めたから
