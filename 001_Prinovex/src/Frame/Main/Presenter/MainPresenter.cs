@@ -51,9 +51,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using IIDialogService = Prism.Services.Dialogs.IDialogService;
-using IIModel = Prinovex.Model;
-using IWin32 = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
@@ -73,7 +71,7 @@ namespace Prinovex.Frame.Main.Presenter
         private int SelectedDpi;
 
         private IEventAggregator EventAggregator { get; }
-        private IIDialogService DialogService { get; }
+        private IDialogService DialogService { get; }
 
         private DialogPresenter DialogPresenter { get; set; }
         private MainThumbnailPresenter MainThumbnailPresenter { get; set; }
@@ -299,7 +297,7 @@ namespace Prinovex.Frame.Main.Presenter
                 ViewModel.IsRecting = value;
             }
         }
-        public bool Create { get; private set; } = false;
+        public bool IsCreatingRect { get; private set; } = false;
         private CreateRectPresenter selected_rect = null;
         private bool _is_recting = false;
 
@@ -317,8 +315,8 @@ namespace Prinovex.Frame.Main.Presenter
         };
         private string _prinovex_filename = "";
 
-        private MainLoading ML;
-        public MainPresenter(MainWindow v, MainViewModel vm, IEventAggregator eventAggregator, IIDialogService dialogService) : base(v, vm)
+        private MainLoading _main_loading;
+        public MainPresenter(MainWindow v, MainViewModel vm, IEventAggregator eventAggregator, IDialogService dialogService) : base(v, vm)
         {
             this.EventAggregator = eventAggregator;
             this.DialogService = dialogService;
@@ -381,13 +379,13 @@ namespace Prinovex.Frame.Main.Presenter
                                     var message = item.Item2;
                                     if (res)
                                     {
-                                        ML = new MainLoading(ViewModel, (string)Application.Current.FindResource(message));
+                                        _main_loading = new MainLoading(ViewModel, (string)Application.Current.FindResource(message));
                                         Trace.WriteLine("プログレス_表示");
                                     }
-                                    else if (ML != null)
+                                    else if (_main_loading != null)
                                     {
-                                        ML.Dispose();
-                                        ML = null;
+                                        _main_loading.Dispose();
+                                        _main_loading = null;
                                         Trace.WriteLine("プログレス_非表示");
                                     }
                                 }).AddTo(Disposables);
@@ -518,7 +516,7 @@ namespace Prinovex.Frame.Main.Presenter
             if (attach_cursor)
             {
                 var point = View.MainImage.PointToScreen(new Point(pos_x, pos_y));
-                IWin32.Cursor.Position = new System.Drawing.Point((int)point.X, (int)point.Y);
+                WinForms.Cursor.Position = new System.Drawing.Point((int)point.X, (int)point.Y);
             }
 
 
@@ -572,8 +570,8 @@ namespace Prinovex.Frame.Main.Presenter
                 return;
             }
 
-            var view_height = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
-            var view_width = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
+            var view_height = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
+            var view_width = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
             var image_height = -1.0;
             var image_width = -1.0;
             if (ViewModel.ImageSource.Value != null)
@@ -585,7 +583,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 if (view_height > view_width)
                 {
-                    var view_height_temp = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
+                    var view_height_temp = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
                     var scaled_width = view_width;
                     var scaled_height = scaled_width * image_height / image_width;
                     if (view_height_temp > scaled_height)
@@ -601,7 +599,7 @@ namespace Prinovex.Frame.Main.Presenter
                 }
                 else
                 {
-                    var view_width_temp = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
+                    var view_width_temp = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
                     var scaled_height = view_height;
                     var scaled_width = scaled_height * image_width / image_height;
                     if (view_width_temp > scaled_width)
@@ -620,7 +618,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 if (view_height > view_width)
                 {
-                    var view_width_temp = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
+                    var view_width_temp = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
                     var scaled_height = view_height;
                     var scaled_width = scaled_height * image_width / image_height;
                     if (view_width_temp > scaled_width)
@@ -636,9 +634,7 @@ namespace Prinovex.Frame.Main.Presenter
                 }
                 else
                 {
-                    var view_height_temp = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
-                    var view_width_temp = View.MainScrollViewer.ActualWidth;
-                    var zero_width = new IWin32.VScrollBar().Width;
+                    var view_height_temp = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
                     var scaled_width = view_width;
                     var scaled_height = scaled_width * image_height / image_width;
                     if (view_height_temp > scaled_height)
@@ -999,9 +995,8 @@ namespace Prinovex.Frame.Main.Presenter
             PDFConverter converter = new PDFConverter();
             converter.OnCreatedPDF = created_callback;
             var pdf_outputdata = pdf.getOutputPDFData();
-            var appstopper_logo_stream = Application.GetResourceStream(new Uri(@"Resources/v5/PRINOVEX5_Logo2_20.png", UriKind.Relative)).Stream;
-            bool res = await converter.asyncConvertImage2PDF(save_path, pdf_outputdata, System.Drawing.Image.FromStream(appstopper_logo_stream), index);
-            return res;
+            var logo_stream = Application.GetResourceStream(new Uri(@"Resources/v5/PRINOVEX5_Logo2_20.png", UriKind.Relative)).Stream;
+            return await converter.asyncConvertImage2PDF(save_path, pdf_outputdata, System.Drawing.Image.FromStream(logo_stream), index);
         }
         private async Task runSaveImage2TIFF(string save_path)
         {
@@ -1018,8 +1013,7 @@ namespace Prinovex.Frame.Main.Presenter
             TIFFConverter tiffConverter = new TIFFConverter(save_path);
             string diffDirPath = pdf.getDiffDirFullPath();
             int pageCount = pdf.DiffPageCount; //ページ合計数
-            bool res = await tiffConverter.asyncConvertImage2TIFF(save_path, diffDirPath, pageCount);
-            return res;
+            return await tiffConverter.asyncConvertImage2TIFF(save_path, diffDirPath, pageCount);
         }
 
         /// <summary>
@@ -1101,7 +1095,7 @@ namespace Prinovex.Frame.Main.Presenter
                     {
                         var path = PDFManager.Instance.PDFDiffData.getImagePath(NowThumbnailIndex, true);
                         var source = ImageControlEx.getImageSource(backup_path) as BitmapSource;
-                        var sourceSizeAfterWorking = new IIModel.MSize { Width = View.DiffTool.ScaleEditor.HorizontalOrgPixel, Height = View.DiffTool.ScaleEditor.VerticalOrgPixel };
+                        var sourceSizeAfterWorking = new MSize { Width = View.DiffTool.ScaleEditor.HorizontalOrgPixel, Height = View.DiffTool.ScaleEditor.VerticalOrgPixel };
                         this.EventAggregator.GetEvent<OrderUpdatePageInfo>().Publish((source, sourceSizeAfterWorking, NowThumbnailIndex, false));
                         // The current diff image is removed before the backup takes its name,
                         // because File.Move fails if the target exists.
@@ -1143,7 +1137,7 @@ namespace Prinovex.Frame.Main.Presenter
         {
             if (this.CurrentPageInfo == null) { return; }
             var info = this.DiffInfo.clone();
-            info.Use_bulur = BlurManagement.Value ? true : false;
+            info.Use_bulur = BlurManagement.Value;
             info.Cover_level = View.DisplayTool.MisalignmentCorrectionLevelComboBox.SelectedIndex;
             this.DiffInfo = info.clone();
             this.CurrentPageInfo.CoverLevel = this.DiffInfo.Cover_level;
@@ -1337,8 +1331,8 @@ namespace Prinovex.Frame.Main.Presenter
 
                 TransformInfo transform = this.CurrentPageInfo.Transform.clone();
 
-                var temp = await this.updateImageAsync(prev_path, post_path, transform, enabled_gray_scale, false, use_sublayer, new_ver_sublayer, match_par);
-                var image = temp.Item1;
+                var result = await this.updateImageAsync(prev_path, post_path, transform, enabled_gray_scale, false, use_sublayer, new_ver_sublayer, match_par);
+                var image = result.Item1;
                 // The engine failed (an empty image): the page keeps its image and is not marked
                 // auto scaled.
                 if (!image.valid())
@@ -1347,7 +1341,7 @@ namespace Prinovex.Frame.Main.Presenter
                     this.CurrentPageInfo.IsAutoScaled = false;
                     return false;
                 }
-                var diff_size = temp.Item2.clone();
+                var diff_size = result.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;
 
@@ -1413,7 +1407,7 @@ namespace Prinovex.Frame.Main.Presenter
         /// Runs the diff engine off the UI thread. Exceptions become a tuple of default values, so
         /// callers receive a null image and a default size.
         /// </summary>
-        private async Task<Tuple<ImageBridge, IIModel.MSize>> updateImageAsync(string prev_path, string post_path, TransformInfo transform, bool gray_scale, bool force_image_load, bool use_sublayer, bool new_ver_sublayer, double match_par)
+        private async Task<Tuple<ImageBridge, MSize>> updateImageAsync(string prev_path, string post_path, TransformInfo transform, bool gray_scale, bool force_image_load, bool use_sublayer, bool new_ver_sublayer, double match_par)
         {
             try
             {
@@ -1421,7 +1415,7 @@ namespace Prinovex.Frame.Main.Presenter
                 {
                     return await Task.Run(() =>
                     {
-                        IIModel.MSize diff_size = default(IIModel.MSize);
+                        MSize diff_size = default(MSize);
                         return Tuple.Create(
                             ImageDiffManager.Instance.UpdateDiffImageWithAutoScalingPerspective(
                                 prev_path, post_path,
@@ -1439,7 +1433,7 @@ namespace Prinovex.Frame.Main.Presenter
                 {
                     return await Task.Run(() =>
                     {
-                        IIModel.MSize diff_size = default(IIModel.MSize);
+                        MSize diff_size = default(MSize);
 
                         if (new_ver_sublayer)
                         {
@@ -1474,7 +1468,7 @@ namespace Prinovex.Frame.Main.Presenter
             catch (Exception e)
             {
                 Console.WriteLine(e.Message ?? "");
-                return Tuple.Create(default(ImageBridge), default(IIModel.MSize));
+                return Tuple.Create(default(ImageBridge), default(MSize));
             }
         }
 
@@ -1491,7 +1485,7 @@ namespace Prinovex.Frame.Main.Presenter
         /// Variant that rewrites only the thumbnail and not the page's diff image. It does not
         /// check for null diff data or a null image.
         /// </summary>
-        private bool SaveDiffImage(int index, bool current = true, BitmapSource source = null)
+        private bool saveThumbnailImage(int index, bool current = true, BitmapSource source = null)
         {
             Trace.WriteLine("通過_2");
             PDFDiffData data = PDFManager.Instance.PDFDiffData;
@@ -1662,7 +1656,7 @@ namespace Prinovex.Frame.Main.Presenter
         {
             if (WindowRect == null & full && View.ResizeMode == ResizeMode.CanResize)
             {
-                var workingArea = IWin32.Screen.PrimaryScreen.WorkingArea;
+                var workingArea = WinForms.Screen.PrimaryScreen.WorkingArea;
 
                 WindowRect = new double[4];
                 WindowRect[0] = View.Left;
@@ -2065,9 +2059,9 @@ namespace Prinovex.Frame.Main.Presenter
 
                 TransformInfo transform = this.CurrentPageInfo.Transform.clone();
 
-                var temp = await this.updateImageLinearAsync(prev_path, post_path, prev_point, post_point, transform, this.DiffInfo, enabled_gray_scale, true);
-                var image = temp.Item1;
-                var diff_size = temp.Item2.clone();
+                var result = await this.updateImageLinearAsync(prev_path, post_path, prev_point, post_point, transform, this.DiffInfo, enabled_gray_scale, true);
+                var image = result.Item1;
+                var diff_size = result.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;
 
@@ -2109,9 +2103,9 @@ namespace Prinovex.Frame.Main.Presenter
 
             // X,Y座標カーソル移動量補正
             // この処理を加えることでカーソル移動中に虫眼鏡位置がずれなくなる
-            var diffY = this.View.MainImage.ActualWidth / this.ViewModel.ImageSource.Value.PixelWidth;
-            var afterX = current_point.X * this.ViewModel.ViewboxWidth + diffY * x;
-            var afterY = current_point.Y * this.ViewModel.ViewboxHeight + diffY * y;
+            var pixel_step = this.View.MainImage.ActualWidth / this.ViewModel.ImageSource.Value.PixelWidth;
+            var afterX = current_point.X * this.ViewModel.ViewboxWidth + pixel_step * x;
+            var afterY = current_point.Y * this.ViewModel.ViewboxHeight + pixel_step * y;
 
             this.updateMagnifyPoint(new Point(afterX, afterY), false);
             this.SelectedPoint.move(new Point(afterX, afterY), true);
@@ -2122,7 +2116,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 this.ViewModel.ZoomImageVisibility = Visibility.Collapsed;
                 this.ViewModel.MagnifierPointVisibility = Visibility.Collapsed;
-                View.magnifierColor.Color = View.magnifierColor.Color = Color.FromRgb(17, 17, 17);
+                View.magnifierColor.Color = Color.FromRgb(17, 17, 17);
             }
             --this.show_magnifier_task_count;
         }
@@ -2255,11 +2249,11 @@ namespace Prinovex.Frame.Main.Presenter
         /// <summary>
         /// 自動補正(3頂点)
         /// </summary>
-        private async Task<Tuple<ImageBridge, IIModel.MSize>> updateImageLinearAsync(string prev_path, string post_path, PointD[] prev_point, PointD[] post_point, TransformInfo transform, DiffInfo diff, bool gray_scale, bool force_image_load)
+        private async Task<Tuple<ImageBridge, MSize>> updateImageLinearAsync(string prev_path, string post_path, PointD[] prev_point, PointD[] post_point, TransformInfo transform, DiffInfo diff, bool gray_scale, bool force_image_load)
         {
             return await Task.Run(() =>
             {
-                IIModel.MSize diff_size = default(IIModel.MSize);
+                MSize diff_size = default(MSize);
                 return Tuple.Create(
                     ImageDiffManager.Instance.UpdateDiffImageWithAutoScalingLinear(
                         prev_path, post_path,
@@ -2346,7 +2340,7 @@ namespace Prinovex.Frame.Main.Presenter
             {
                 ExecuteHandler = (p) =>
                 {
-                    this.Create = true;
+                    this.IsCreatingRect = true;
                     View.RectCanvas.Cursor = System.Windows.Input.Cursors.Cross;
                     this.SelectedRect = null;
                     foreach (var r in rects)
@@ -2443,7 +2437,7 @@ namespace Prinovex.Frame.Main.Presenter
         private void setCanvasMouseDown(object sender, System.Windows.Input.MouseEventArgs e)
         {
             pre_pos = e.GetPosition(View.RectCanvas);
-            if (this.Create)
+            if (this.IsCreatingRect)
             {
                 var r = this.createRect(e.GetPosition(View.RectCanvas));
                 this.SelectedRect = r;
@@ -2471,9 +2465,9 @@ namespace Prinovex.Frame.Main.Presenter
             if (this.SelectedRect != null)
                 this.SelectedRect.removeSelect();
 
-            if (this.Create)
+            if (this.IsCreatingRect)
             {
-                this.Create = false;
+                this.IsCreatingRect = false;
                 System.Windows.Input.Mouse.SetCursor(Cursors.No);
                 View.RectCanvas.Cursor = System.Windows.Input.Cursors.Arrow;
             }
@@ -2481,7 +2475,7 @@ namespace Prinovex.Frame.Main.Presenter
 
         private void setCanvasMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (this.Create && this.selected_rect != null)
+            if (this.IsCreatingRect && this.selected_rect != null)
                 this.selected_rect.setSize(pre_pos, e.GetPosition(View.RectCanvas));
         }
 
@@ -2491,12 +2485,12 @@ namespace Prinovex.Frame.Main.Presenter
         /// </summary>
         private void setCanvasMouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            if (this.Create && this.selected_rect != null)
+            if (this.IsCreatingRect && this.selected_rect != null)
                 this.selected_rect.setSize(pre_pos, e.GetPosition(View.RectCanvas));
 
-            if (this.Create)
+            if (this.IsCreatingRect)
             {
-                this.Create = false;
+                this.IsCreatingRect = false;
                 System.Windows.Input.Mouse.SetCursor(Cursors.No);
                 View.RectCanvas.Cursor = System.Windows.Input.Cursors.Arrow;
             }
@@ -2536,11 +2530,8 @@ namespace Prinovex.Frame.Main.Presenter
                 this.ViewModel.ZoomImageVisibility = Visibility.Visible;
                 var point_collection = new PointCollection();
 
-                var _s = (System.Windows.Shapes.Rectangle)s;
-
                 View.RectLine.Visibility = Visibility.Visible;
                 View.UpdateLayout();
-                var PointRect = rect.getView();
                 
                 View.RectLine.Points = point_collection;
             };
@@ -2593,9 +2584,9 @@ namespace Prinovex.Frame.Main.Presenter
 
                 TransformInfo transform = this.CurrentPageInfo.Transform.clone();
 
-                var temp = await this.updateImageWithSubLayerAsync(prev_path, post_path, rects, transform, enabled_gray_scale, true);
-                var image = temp.Item1;
-                var diff_size = temp.Item2.clone();
+                var result = await this.updateImageWithSubLayerAsync(prev_path, post_path, rects, transform, enabled_gray_scale, true);
+                var image = result.Item1;
+                var diff_size = result.Item2.clone();
 
                 ViewModel.ImageSource.Value = image.source() as BitmapSource;
 
@@ -2614,11 +2605,11 @@ namespace Prinovex.Frame.Main.Presenter
         /// <summary>
         /// 補正矩形サブレイヤー(UIでの座標補正あり、補助線） ※デフォルト
         /// </summary>
-        private async Task<Tuple<ImageBridge, IIModel.MSize>> updateImageWithSubLayerAsync(string prev_path, string post_path, MRect[] rects, TransformInfo transform, bool gray_scale, bool force_image_load)
+        private async Task<Tuple<ImageBridge, MSize>> updateImageWithSubLayerAsync(string prev_path, string post_path, MRect[] rects, TransformInfo transform, bool gray_scale, bool force_image_load)
         {
             return await Task.Run(() =>
             {
-                IIModel.MSize diff_size = default(IIModel.MSize);
+                MSize diff_size = default(MSize);
                 Trace.WriteLine($"IsNewVerRecting: {IsNewVerRecting}");
                 // newverへの切り替え
                 if (IsNewVerRecting)
@@ -2748,7 +2739,7 @@ namespace Prinovex.Frame.Main.Presenter
                 {
                     return;
                 }
-                var saveFileDialog = new IWin32.SaveFileDialog();
+                var saveFileDialog = new WinForms.SaveFileDialog();
                 saveFileDialog.FilterIndex = 1;
                 saveFileDialog.FileName = "log";
                 if (saveFileDialog.ShowDialog() != DialogResult.OK) { return; }
@@ -3069,8 +3060,8 @@ namespace Prinovex.Frame.Main.Presenter
         {
             View.Loaded += (s, e) =>
             {
-                ViewModel.ViewboxWidth = View.MainScrollViewer.ActualWidth - new IWin32.VScrollBar().Width;
-                ViewModel.ViewboxHeight = View.MainScrollViewer.ActualHeight - new IWin32.HScrollBar().Height;
+                ViewModel.ViewboxWidth = View.MainScrollViewer.ActualWidth - new WinForms.VScrollBar().Width;
+                ViewModel.ViewboxHeight = View.MainScrollViewer.ActualHeight - new WinForms.HScrollBar().Height;
                 View.DisplayTool.LoupeComboBox.SelectedIndex = 0;
 
                 View.DisplayTool.MisalignmentCorrectionLevelComboBox.SelectedIndex = 0;
@@ -3156,9 +3147,9 @@ namespace Prinovex.Frame.Main.Presenter
                 if (!this.ViewModel.IsRecting) await this.offerTranslate((ctrl) ? 10 : 1, 0);
             };
 
-            View.MainScrollViewer_MouseMove += (image_point, mag_point) =>
+            View.MainScrollViewer_MouseMove += (viewer_point, mag_point) =>
             {
-                this.updateImagePoint(image_point);
+                this.updateImagePoint(viewer_point);
                 if (this.show_magnifier_task_count == 0)
                     this.updateMagnifyPoint(mag_point, this.ViewModel.MagnifierPointVisibility == Visibility.Visible);
             };
@@ -3243,7 +3234,7 @@ namespace Prinovex.Frame.Main.Presenter
             View.Loaded += (s, e) =>
             {
                 var helper = new WindowInteropHelper(View);
-                var screen = IWin32.Screen.FromHandle(helper.Handle);
+                var screen = WinForms.Screen.FromHandle(helper.Handle);
 
                 if (screen.WorkingArea.Width < View.MinWidth)
                 {
@@ -3409,7 +3400,7 @@ namespace Prinovex.Frame.Main.Presenter
 
             if (StringEx.empty(path))
             {
-                IWin32.OpenFileDialog dlg = new IWin32.OpenFileDialog()
+                WinForms.OpenFileDialog dlg = new WinForms.OpenFileDialog()
                 {
                     Title = (string)Application.Current.FindResource("select_file1"),
                     Filter = (string)Application.Current.FindResource("select_miidelfile"),
