@@ -3567,17 +3567,17 @@ namespace Prinovex.Frame.Main.Presenter
             string app_dir = ConfigPath.ConfigDir;
             string works_cache_dir = Path.Combine(app_dir, "ZipCache");
             var diff_folder_name = pdf_diff_data.DiffDirPath;
-            var diff_folder_before_full_path = Path.Combine(works_cache_dir, diff_folder_name);
-            var diff_folder_after_full_path = Path.Combine(app_dir, diff_folder_name);
+            var diff_folder_cache_full_path = Path.Combine(works_cache_dir, diff_folder_name);
+            var diff_folder_app_full_path = Path.Combine(app_dir, diff_folder_name);
             var prev_folder_name = pdf_diff_data.Prev.DirPath;
-            var prev_folder_before_full_path = Path.Combine(works_cache_dir, prev_folder_name);
-            var prev_folder_after_full_path = Path.Combine(app_dir, prev_folder_name);
+            var prev_folder_cache_full_path = Path.Combine(works_cache_dir, prev_folder_name);
+            var prev_folder_app_full_path = Path.Combine(app_dir, prev_folder_name);
             var post_folder_name = pdf_diff_data.Post.DirPath;
-            var post_folder_before_full_path = Path.Combine(works_cache_dir, post_folder_name);
-            var post_folder_after_full_path = Path.Combine(app_dir, post_folder_name);
+            var post_folder_cache_full_path = Path.Combine(works_cache_dir, post_folder_name);
+            var post_folder_app_full_path = Path.Combine(app_dir, post_folder_name);
             var cut_image_folder_name = "CutImageFolder";
-            var cut_image_folder_before_full_path = Path.Combine(works_cache_dir, cut_image_folder_name);
-            var cut_image_folder_after_full_path = Path.Combine(app_dir, cut_image_folder_name);
+            var cut_image_folder_cache_full_path = Path.Combine(works_cache_dir, cut_image_folder_name);
+            var cut_image_folder_app_full_path = Path.Combine(app_dir, cut_image_folder_name);
 
             DirectoryInfo di = new DirectoryInfo(works_cache_dir);
             if (di.Exists)
@@ -3585,19 +3585,19 @@ namespace Prinovex.Frame.Main.Presenter
                 di.Delete(true);
             }
 
-            Directory.CreateDirectory(diff_folder_before_full_path);
-            Directory.CreateDirectory(prev_folder_before_full_path);
-            Directory.CreateDirectory(post_folder_before_full_path);
-            Directory.CreateDirectory(cut_image_folder_before_full_path);
+            Directory.CreateDirectory(diff_folder_cache_full_path);
+            Directory.CreateDirectory(prev_folder_cache_full_path);
+            Directory.CreateDirectory(post_folder_cache_full_path);
+            Directory.CreateDirectory(cut_image_folder_cache_full_path);
 
             savePDFData(works_cache_dir);
-            copyFiles(diff_folder_after_full_path, diff_folder_before_full_path);
-            copyFiles(prev_folder_after_full_path, prev_folder_before_full_path);
-            copyFiles(post_folder_after_full_path, post_folder_before_full_path);
+            copyFiles(diff_folder_app_full_path, diff_folder_cache_full_path);
+            copyFiles(prev_folder_app_full_path, prev_folder_cache_full_path);
+            copyFiles(post_folder_app_full_path, post_folder_cache_full_path);
 
-            if (Directory.Exists(cut_image_folder_after_full_path))
+            if (Directory.Exists(cut_image_folder_app_full_path))
             {
-                copyFiles(cut_image_folder_after_full_path, cut_image_folder_before_full_path);
+                copyFiles(cut_image_folder_app_full_path, cut_image_folder_cache_full_path);
             }
 
 
@@ -3607,13 +3607,13 @@ namespace Prinovex.Frame.Main.Presenter
 
             if (check_lightmode)
             {
-                deleteFileInPDF(prev_folder_before_full_path);
-                deleteFileInPDF(post_folder_before_full_path);
+                deleteFileInPDF(prev_folder_cache_full_path);
+                deleteFileInPDF(post_folder_cache_full_path);
             }
 
             System.Diagnostics.Trace.WriteLine($"pagecount: {pdf_diff_data.DiffPageCount}");
             var cutoutFileList = Directory
-                             .EnumerateFiles(cut_image_folder_before_full_path)
+                             .EnumerateFiles(cut_image_folder_cache_full_path)
                              .Where(x => x.Contains("prev"))
                              .ToList();
 
