@@ -105,7 +105,7 @@ namespace Prinovex.Frame.Dialog.Auth.Presenter
             
 
 
-            ViewModel.TransitionHPCommand = new DelegateCommand
+            ViewModel.UpdateCommand = new DelegateCommand
             {
                 ExecuteHandler = (p) =>
                 {

@@ -56,7 +56,7 @@ namespace Prinovex.Frame.Dialog.Auth.ViewModel
         {
             ReleaseLicenseCommand = null;
             NumberConfirmedCommand = null;
-            TransitionHPCommand = null;
+            UpdateCommand = null;
             RunOKCommand = null;
             base.CleanUp();
         }
@@ -144,7 +144,7 @@ namespace Prinovex.Frame.Dialog.Auth.ViewModel
 
         public ICommand ReleaseLicenseCommand { get; set; }
         public ICommand NumberConfirmedCommand { get; set; }
-        public ICommand TransitionHPCommand { get; set; }
+        public ICommand UpdateCommand { get; set; }
         public ICommand RunOKCommand { get; set; }
 
 
