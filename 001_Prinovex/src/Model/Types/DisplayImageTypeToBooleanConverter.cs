@@ -8,22 +8,22 @@ namespace Prinovex.Model.Types
     {
         public override bool Convert(DisplayImageType value, Type targetType, object parameter, CultureInfo culture)
         {
-            DisplayImageType threshold;
+            DisplayImageType image_type;
             // The parameter must be a DisplayImageType value rather than a string; anything else
             // throws.
             if (parameter is DisplayImageType)
-                threshold = (DisplayImageType)parameter;
+                image_type = (DisplayImageType)parameter;
             else
                 throw new ArgumentException("parameter");
 
-            return (value == threshold);
+            return (value == image_type);
         }
 
         public override DisplayImageType ConvertBack(bool value, Type targetType, object parameter, CultureInfo culture)
         {
-            DisplayImageType threshold;
+            DisplayImageType image_type;
             if (parameter is DisplayImageType)
-                threshold = (DisplayImageType)parameter;
+                image_type = (DisplayImageType)parameter;
             else
                 throw new ArgumentException("parameter");
 
@@ -34,7 +34,7 @@ namespace Prinovex.Model.Types
                 return DisplayImageType.Diff;
             }
 
-            return threshold;
+            return image_type;
         }
     }
 }
