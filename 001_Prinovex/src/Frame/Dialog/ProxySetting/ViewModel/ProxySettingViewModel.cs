@@ -86,7 +86,7 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
                 SettingProxyInfoHeaderTextColor.Value = new SolidColorBrush(color);
 
                 // Manual host and port entry is enabled only when auto-acquisition is off.
-                ProxyIsEnabled.Value = result ? false : true;
+                ProxyIsEnabled.Value = !result;
 
             }).AddTo(Disposables);
 
@@ -97,7 +97,7 @@ namespace Prinovex.Frame.Dialog.ProxySetting.ViewModel
                 var color = result ? Colors.Black : Colors.LightGray;
                 SettingUserAuthInfoHeaderTextColor.Value = new SolidColorBrush(color);
 
-                ProxyAuthBorderEnabled.Value = result ? true : false;
+                ProxyAuthBorderEnabled.Value = result;
 
             }).AddTo(Disposables);
 
